@@ -582,7 +582,7 @@ public class Ui_game_Main:UIBase
                     float t = Mathf.InverseLerp(1, 9, len);
                     paiRoot.localPosition = new Vector3(Mathf.Lerp(873, 73, t), 0, 0);
                     back.width = (int)Mathf.Lerp(190, 990, t);
-                    for (int i = 0; i < arr.Count; i++)
+                    for (int i = 0; i < arr.Count && i < paiNum; i++)
                     {
                         paiArr[i].spriteName = arr[i].ToString();
                         paiArr[i].enabled = true;

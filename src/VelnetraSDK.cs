@@ -266,8 +266,7 @@ public class VelnetraSDK : MonoBehaviour
 			string str = Resources.Load<TextAsset>("shareConfig").text;
 			GlobalData.Self.shareData = LitJson.JsonMapper.ToObject<ShareData>(str);
 		} catch (System.Exception ex) {
-			// The log text names GetShopConfig although this method loads the share config.
-			Debug.LogError("err  GetShopConfig="+ex);
+			Debug.LogError("err  GetShareDataConfig="+ex);
 		}
 	}
 }

@@ -392,19 +392,22 @@ namespace torvalia
                     _PaiArr.ReColor();
                     _PaiArr.UnLockColor();
                     _EffectHelper.Self.HideCurrDachu();
-                    // The hu animation is not awaited, so the state is released right away. ZHAHU,
-                    // and opers with no case, set no state, so the replay stays Locked after them.
+                    // The hu animation is not awaited, so the state is released right away.
                     currRunState = runStata.oper;
                     break;
                 case _PaiOper.ZHAHU:
                     _PaiArr.ReColor();
+                    currRunState = runStata.oper;
                     break;
                 case _PaiOper.SUANFEN:
                     // For SUANFEN, hold is an index into changefenArr. An index outside the
                     // recorded list throws.
                     ReplaySDK.Self.StartCoroutine(laterPiaofen(tmpoper.hold));
                     break;
+                case _PaiOper.FANLAIZI:
+                    break;
                 default:
+                    currRunState = runStata.oper;
                     break;
             }
         }

@@ -51,7 +51,7 @@ namespace torvalia
         }
         void event_PlayerChanged(sbyte site, Desk_Event type)
         {
-            if (type == Desk_Event.InDesk)
+            if (type == Desk_Event.Indesk)
             {
                 ShowSite();
             }

@@ -334,10 +334,7 @@ namespace torvalia
                     {
                         AllPai[playerSite][cur[r + i]].Visible = false;
                     }
-                    // The return value is r, an index into the visible list, not a slot index.
-                    // Callers such as Chupai use it directly as a slot, so the discard start
-                    // position is only approximate.
-                    rpos = r;
+                    rpos = cur[r];
                 }
             }
             else
@@ -350,7 +347,7 @@ namespace torvalia
                     {
                         AllPai[playerSite][cur[r + i]].Visible = false;
                     }
-                    rpos = r;
+                    rpos = cur[r];
                 }
             }
 
@@ -415,7 +412,7 @@ namespace torvalia
                 }
             }
         }
-        public void RePlay_SortHandsPai(sbyte playerSite, bool needAni)
+        public void RePlay_SortHandsPai(sbyte playerSite, bool needAni = false)
         {
             if (!needAni)
             {
@@ -525,7 +522,7 @@ namespace torvalia
                         }
                         else
                         {
-                            if (cmpHuase(AllPai[playerSite][j].Huase, AllPai[playerSite][j - 1].Huase))
+                            if (cmpHuase(AllPai[playerSite][j - 1].Huase, AllPai[playerSite][j].Huase))
                             {
                                 Majiang tmp = AllPai[playerSite][j];
                                 AllPai[playerSite][j] = AllPai[playerSite][j - 1];
@@ -813,7 +810,7 @@ namespace torvalia
             PlaySound("daopai", 0.2f);
         }
 
-        public void Repaly_PlayEnd(sbyte playerSite, bool start1)
+        public void Repaly_PlayEnd(sbyte playerSite, bool start1 = false)
         {
             keyPoint[0].localRotation = Quaternion.Euler(new Vector3(90, 0, 0));
             keyPoint[1].localRotation = Quaternion.Euler(new Vector3(90, -90f, 0));
