@@ -14,16 +14,17 @@ public class DataHelpher
     public static string Android_ClassName = string.Empty;
 
     /// <summary>
-    /// The name of a room's play style (rule1): 2 plays on after a win until the wall is empty.
+    /// The name of a room's play style (rule1): with 2 a player who is ting need not take the win
+    /// (GameSDK plays no automatic win then); otherwise the win is taken.
     /// </summary>
     public static string GameWanfaTxt(int rule1)
     {
         switch (rule1)
         {
             case 2:
-                return "血战到底";
+                return "听牌可不胡";
             default:
-                return "扣点点";
+                return "听牌必胡";
         }
     }
 }

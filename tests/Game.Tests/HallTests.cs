@@ -115,7 +115,7 @@ public class HallTests
         Assert.Equal("3021", Text("root/TopRightAnchor/lb_bfid"));
         Assert.Equal("582914", Text("root/TopLeftAnchor/lb_roomNum"));
         Assert.Equal("5", Text("root/TopLeftAnchor/lb_difenNum"));
-        Assert.Equal("血战到底", Text("root/TopLeftAnchor/lb_wanfa"));
+        Assert.Equal("听牌可不胡", Text("root/TopLeftAnchor/lb_wanfa"));
         Assert.False(Active("root/TopLeftAnchor/lb_jushuNum"));
 
         Ui_game_Main.Self.SetJushu();
