@@ -240,15 +240,11 @@ namespace DG.Tweening
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
         {
-            return target.DOScale(new Vector3(endValue, endValue, endValue), duration);
-        }
-
-        public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
-        {
+            Vector3 to = new Vector3(endValue, endValue, endValue);
             return new Tweener(target, duration, () =>
             {
                 Vector3 from = target.localScale;
-                return t => target.localScale = Vector3.Lerp(from, endValue, t);
+                return t => target.localScale = Vector3.Lerp(from, to, t);
             });
         }
 

@@ -5,8 +5,7 @@ using UnityEngine;
 public class UIWidget : MonoBehaviour
 {
     public int width = 100;
-    public int height = 100;
-    public Color color = Color.white;
+    public Color color = new Color(1, 1, 1, 1);
 
     public float alpha
     {

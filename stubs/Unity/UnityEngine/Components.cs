@@ -1,6 +1,5 @@
-// Stand-in for Unity's built-in components that the scripts drive: AudioSource, Animation,
-// Camera, Collider, BoxCollider, Renderer, MeshRenderer. They keep their state; nothing is heard
-// or drawn, and placeholder clips have no length.
+// Stand-in for Unity's AudioSource and Animation: they keep their state; nothing is heard or
+// drawn.
 namespace UnityEngine
 {
     public class AudioSource : Behaviour
@@ -25,20 +24,11 @@ namespace UnityEngine
         {
             playing = false;
         }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1)
-        {
-        }
     }
 
+    // Placeholder clips are empty: a play starts and ends at once.
     public class Animation : Behaviour
     {
-        // Placeholder clips are empty, so a play ends at once.
-        public bool isPlaying
-        {
-            get { return false; }
-        }
-
         public bool Play()
         {
             return true;
@@ -48,46 +38,5 @@ namespace UnityEngine
         {
             return true;
         }
-
-        public void Stop()
-        {
-        }
-    }
-
-    public class Camera : Behaviour
-    {
-    }
-
-    public class Collider : Component
-    {
-        public bool enabled = true;
-    }
-
-    public class BoxCollider : Collider
-    {
-    }
-
-    public class Renderer : Component
-    {
-        Material mat;
-
-        public bool enabled = true;
-
-        public Material material
-        {
-            get
-            {
-                if (mat == null)
-                {
-                    mat = new Material();
-                }
-                return mat;
-            }
-            set { mat = value; }
-        }
-    }
-
-    public class MeshRenderer : Renderer
-    {
     }
 }

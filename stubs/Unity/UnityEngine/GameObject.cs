@@ -15,10 +15,6 @@ namespace UnityEngine
         // Set on the root of an asset loaded by Resources: its behaviours never run.
         internal bool isAsset;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -220,7 +216,11 @@ namespace UnityEngine
             MonoBehaviour mb = comp as MonoBehaviour;
             if (mb != null)
             {
-                mb.StopAllCoroutines();
+                foreach (Coroutine co in mb.coroutines)
+                {
+                    co.done = true;
+                }
+                mb.coroutines.Clear();
                 if (mb.awoken)
                 {
                     Player.Invoke(mb, "OnDestroy");
@@ -245,16 +245,6 @@ namespace UnityEngine
             }
             tran.Detach();
             destroyedSelf = true;
-        }
-
-        internal int IndexOf(Component comp)
-        {
-            return components.IndexOf(comp);
-        }
-
-        internal Component ComponentAt(int index)
-        {
-            return components[index];
         }
 
         /// <summary>

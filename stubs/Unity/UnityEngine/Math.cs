@@ -14,41 +14,6 @@ namespace UnityEngine
             this.x = x;
             this.y = y;
         }
-
-        public static Vector2 zero
-        {
-            get { return new Vector2(0, 0); }
-        }
-
-        public static Vector2 operator +(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.x + b.x, a.y + b.y);
-        }
-
-        public static Vector2 operator -(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.x - b.x, a.y - b.y);
-        }
-
-        public static Vector2 operator *(Vector2 a, float d)
-        {
-            return new Vector2(a.x * d, a.y * d);
-        }
-
-        public static implicit operator Vector3(Vector2 v)
-        {
-            return new Vector3(v.x, v.y, 0);
-        }
-
-        public static implicit operator Vector2(Vector3 v)
-        {
-            return new Vector2(v.x, v.y);
-        }
-
-        public override string ToString()
-        {
-            return string.Format("({0:F1}, {1:F1})", x, y);
-        }
     }
 
     public struct Vector3
@@ -64,39 +29,24 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public Vector3(float x, float y)
-        {
-            this.x = x;
-            this.y = y;
-            z = 0;
-        }
 
         public static Vector3 zero
         {
             get { return new Vector3(0, 0, 0); }
         }
 
-        public static Vector3 one
+        internal static Vector3 one
         {
             get { return new Vector3(1, 1, 1); }
         }
 
-        public static Vector3 up
-        {
-            get { return new Vector3(0, 1, 0); }
-        }
 
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
+        internal static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
             t = Mathf.Clamp01(t);
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
-        public static float Distance(Vector3 a, Vector3 b)
-        {
-            Vector3 d = a - b;
-            return (float)Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
-        }
 
         public static Vector3 operator +(Vector3 a, Vector3 b)
         {
@@ -107,6 +57,7 @@ namespace UnityEngine
         {
             return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         }
+
 
         public static Vector3 operator -(Vector3 a)
         {
@@ -171,7 +122,7 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public static Quaternion identity
+        internal static Quaternion identity
         {
             get { return new Quaternion(0, 0, 0, 1); }
         }
@@ -192,47 +143,10 @@ namespace UnityEngine
             return Axis(euler.y, 1) * Axis(euler.x, 0) * Axis(euler.z, 2);
         }
 
-        public static Quaternion Euler(float x, float y, float z)
-        {
-            return Euler(new Vector3(x, y, z));
-        }
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                // Rows of the rotation matrix that Euler builds (Ry * Rx * Rz).
-                float m02 = 2 * (x * z + w * y);
-                float m10 = 2 * (x * y + w * z);
-                float m11 = 1 - 2 * (x * x + z * z);
-                float m12 = 2 * (y * z - w * x);
-                float m20 = 2 * (x * z - w * y);
-                float m22 = 1 - 2 * (x * x + y * y);
-                float m00 = 1 - 2 * (y * y + z * z);
-                double ex = Math.Asin(Math.Max(-1, Math.Min(1, -m12)));
-                double ey;
-                double ez;
-                if (Math.Abs(m12) < 0.99999f)
-                {
-                    ey = Math.Atan2(m02, m22);
-                    ez = Math.Atan2(m10, m11);
-                }
-                else
-                {
-                    ey = Math.Atan2(-m20, m00);
-                    ez = 0;
-                }
-                return new Vector3(Deg(ex), Deg(ey), Deg(ez));
-            }
-        }
 
-        static float Deg(double rad)
-        {
-            float d = (float)(rad * 180.0 / Math.PI) % 360f + 0f;
-            return d < 0 ? d + 360f : d;
-        }
 
-        public static Quaternion Inverse(Quaternion q)
+        internal static Quaternion Inverse(Quaternion q)
         {
             return new Quaternion(-q.x, -q.y, -q.z, q.w);
         }
@@ -274,10 +188,6 @@ namespace UnityEngine
             return new Vector3(p.x, p.y, p.z);
         }
 
-        public override string ToString()
-        {
-            return eulerAngles.ToString();
-        }
     }
 
     public struct Color
@@ -295,44 +205,16 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public Color(float r, float g, float b) : this(r, g, b, 1)
-        {
-        }
-
-        public static Color white
-        {
-            get { return new Color(1, 1, 1, 1); }
-        }
 
         public static implicit operator Color(Color32 c)
         {
             return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
         }
 
-        public static bool operator ==(Color x, Color y)
-        {
-            return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-        }
 
-        public static bool operator !=(Color x, Color y)
-        {
-            return !(x == y);
-        }
 
-        public override bool Equals(object other)
-        {
-            return other is Color && this == (Color)other;
-        }
 
-        public override int GetHashCode()
-        {
-            return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ a.GetHashCode();
-        }
 
-        public override string ToString()
-        {
-            return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-        }
     }
 
     public struct Color32
@@ -353,7 +235,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public static float Clamp01(float v)
+        internal static float Clamp01(float v)
         {
             return v < 0 ? 0 : (v > 1 ? 1 : v);
         }
@@ -379,9 +261,5 @@ namespace UnityEngine
             return max <= min ? min : rnd.Next(min, max);
         }
 
-        public static float Range(float min, float max)
-        {
-            return min + (float)rnd.NextDouble() * (max - min);
-        }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Object, Component, Behaviour and MonoBehaviour: identity, the
-// "destroyed equals null" comparison, Destroy and Instantiate, coroutines of a behaviour.
+// "destroyed equals null" comparison, Destroy and Instantiate (of GameObjects), coroutines of a
+// behaviour.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -58,44 +59,18 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Instantiate((Object)original, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent);
-        }
-
-        public static Object Instantiate(Object original)
-        {
             return Instantiate(original, null);
         }
 
         /// <summary>
         /// Copies the object's whole hierarchy (names, activity, local placement and components)
-        /// into the scene; for a component, returns the matching component of the copy.
+        /// into the scene under parent.
         /// </summary>
-        public static Object Instantiate(Object original, Transform parent)
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            GameObject go = original as GameObject;
-            Component comp = original as Component;
-            if (comp != null)
-            {
-                go = comp.gameObject;
-            }
-            if (go == null)
-            {
-                Object copy = (Object)original.MemberwiseClone();
-                copy.NewId();
-                return copy;
-            }
-            GameObject clone = go.CloneTree(parent);
+            GameObject clone = ((GameObject)(Object)original).CloneTree(parent);
             clone.WakeTree();
-            if (comp != null)
-            {
-                return clone.ComponentAt(go.IndexOf(comp));
-            }
-            return clone;
+            return (T)(Object)clone;
         }
 
         public static bool operator ==(Object a, Object b)
@@ -114,11 +89,6 @@ namespace UnityEngine
             return !(a == b);
         }
 
-        public static implicit operator bool(Object obj)
-        {
-            return !(obj is null) && !obj.IsDestroyed;
-        }
-
         public override bool Equals(object other)
         {
             return ReferenceEquals(this, other);
@@ -129,10 +99,6 @@ namespace UnityEngine
             return instanceId;
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
     }
 
     public class Component : Object
@@ -238,22 +204,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.done = true;
-                coroutines.Remove(routine);
-            }
-        }
 
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in coroutines)
-            {
-                co.done = true;
-            }
-            coroutines.Clear();
-        }
     }
 }

@@ -119,11 +119,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal float seconds;
 
@@ -136,7 +132,7 @@ namespace UnityEngine
     /// <summary>
     /// A running routine of a behaviour, advanced once a frame after Update.
     /// </summary>
-    public class Coroutine : YieldInstruction
+    public class Coroutine
     {
         MonoBehaviour owner;
         IEnumerator routine;

@@ -42,10 +42,10 @@ namespace UnityEngine
             return Prefs.ContainsKey(key);
         }
 
-        public static string GetString(string key, string defaultValue = "")
+        public static string GetString(string key)
         {
             string value;
-            return Prefs.TryGetValue(key, out value) ? value : defaultValue;
+            return Prefs.TryGetValue(key, out value) ? value : "";
         }
 
         public static void SetString(string key, string value)

@@ -122,10 +122,4 @@ namespace UnityEngine
     public class AudioClip : Object
     {
     }
-
-    public class Material : Object
-    {
-        public Texture mainTexture;
-        public Color color = Color.white;
-    }
 }

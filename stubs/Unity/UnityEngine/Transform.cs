@@ -29,10 +29,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public void SetParent(Transform p)
-        {
-            SetParent(p, true);
-        }
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -108,23 +104,13 @@ namespace UnityEngine
             }
         }
 
-        public Quaternion rotation
+        internal Quaternion rotation
         {
             get { return parentTran == null ? localRotation : parentTran.rotation * localRotation; }
             set { localRotation = parentTran == null ? value : Quaternion.Inverse(parentTran.rotation) * value; }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
 
         /// <summary>
         /// The child at this "a/b/c" path; children missing on the way are made blank.
