@@ -26,53 +26,16 @@ public class MessageTests
         return Child(form, path).GetComponent<UILabel>().text;
     }
 
-    static void EnterRoom(int fangzb)
-    {
-        Scene.Login();
-        MessageDate msg = HallMsg.NewMsg(3, 31);
-        foreach (int val in new int[] { Bfid, Bfidx, 123456, 2, 1, 8, 1, fangzb })
-        {
-            msg.WriteInt32(val);
-        }
-        msg.WriteSByte(0);
-        Scene.Push(msg);
-        Scene.ClearSent();
-    }
-
-    /// <summary>
-    /// The server seats a player (3_34) and gives the details (2_11).
-    /// </summary>
-    static void Seat(sbyte site, int uid, int ip)
-    {
-        MessageDate msg = HallMsg.NewMsg(3, 34);
-        msg.WriteSByte(0);
-        msg.WriteSByte(site);
-        msg.WriteInt32(uid);
-        msg.WriteString(string.Empty);
-        Scene.Push(msg);
-        msg = HallMsg.NewMsg(2, 11);
-        msg.WriteSByte(site);
-        msg.WriteInt32(uid);
-        msg.WriteString(uid == Scene.MyUid ? "me" : "p" + site);
-        msg.WriteString(string.Empty);
-        msg.WriteSByte(1);
-        msg.WriteInt32(ip);
-        msg.WriteInt32(0);
-        msg.WriteSByte(0);
-        msg.WriteSByte(1);
-        Scene.Push(msg);
-    }
-
     /// <summary>
     /// Four players, me in seat 2.
     /// </summary>
     static void FullTable()
     {
-        EnterRoom(0);
-        Seat(0, 2000, 10);
-        Seat(1, 2001, 11);
-        Seat(2, Scene.MyUid, Scene.MyIp);
-        Seat(3, 2003, 13);
+        Scene.EnterRoom(Bfid, Bfidx, 0);
+        Scene.Seat(0, 2000, 10, 0);
+        Scene.Seat(1, 2001, 11, 0);
+        Scene.Seat(2, Scene.MyUid, Scene.MyIp, 0);
+        Scene.Seat(3, 2003, 13, 0);
         Scene.ClearSent();
     }
 
@@ -134,14 +97,14 @@ public class MessageTests
     [Fact]
     public void EnteringRoomShowsTableAndSeatClickSendsSit()
     {
-        EnterRoom(0);
+        Scene.EnterRoom(Bfid, Bfidx, 0);
         Assert.True(Ui_game_Main.Self.Visible);
         Assert.True(Ui_kdd_user.Self.Visible);
         Assert.True(Ui_kdd_Indesk.Self.Visible);
         Assert.False(Ui_hall_main.Self.Visible);
         Assert.Equal(Bfid, GlobalData.Self.currBF_id);
 
-        Seat(1, 2001, 11);
+        Scene.Seat(1, 2001, 11, 0);
         Assert.Equal(1, Scene.Sent(2, 11).ReadSByte());
         Assert.Equal("p1", DeskHelper.Self.PlayerArr[1].nick);
         Assert.False(Child(Ui_kdd_Indesk.Self, "root/sp_site1").activeSelf);
@@ -153,7 +116,7 @@ public class MessageTests
         Assert.Equal(Bfidx, sit.ReadInt32());
         Assert.Equal(2, sit.ReadSByte());
 
-        Seat(2, Scene.MyUid, Scene.MyIp);
+        Scene.Seat(2, Scene.MyUid, Scene.MyIp, 0);
         Assert.Equal(2, DeskHelper.Self.MySite);
         Assert.False(Ui_kdd_Indesk.Self.Visible);
     }
@@ -161,8 +124,8 @@ public class MessageTests
     [Fact]
     public void SameIpRefusesSeatWithTipAndServerRefusalShowsItsText()
     {
-        EnterRoom(1);
-        Seat(0, 2000, Scene.MyIp);
+        Scene.EnterRoom(Bfid, Bfidx, 1);
+        Scene.Seat(0, 2000, Scene.MyIp, 0);
         Scene.ClearSent();
         Ui_hall_Tip.StaticHide();
 

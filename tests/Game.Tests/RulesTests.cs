@@ -198,25 +198,13 @@ public class RulesTests
 
     static void Deal(params int[] mine)
     {
-        Scene.Login();
-        MessageDate msg = HallMsg.NewMsg(3, 31);
-        foreach (int val in new int[] { 601, 1, 123456, 2, 1, 8, 1, 0 })
-        {
-            msg.WriteInt32(val);
-        }
-        msg.WriteSByte(0);
-        Scene.Push(msg);
+        Scene.EnterRoom(601, 1, 0);
         for (sbyte site = 0; site < 4; site++)
         {
-            msg = HallMsg.NewMsg(3, 34);
-            msg.WriteSByte(0);
-            msg.WriteSByte(site);
-            msg.WriteInt32(site == 2 ? Scene.MyUid : 3000 + site);
-            msg.WriteString(string.Empty);
-            Scene.Push(msg);
+            Scene.Seat(site, site == 2 ? Scene.MyUid : 3000 + site, 0, 0);
         }
         GlobalData.Self.settingConfig.chupai = 0;
-        msg = HallMsg.NewMsg(4, 2);
+        MessageDate msg = HallMsg.NewMsg(4, 2);
         msg.WriteSByte(0);
         msg.WriteSByte(2);
         msg.WriteSByte(3);

@@ -172,4 +172,46 @@ public static class Scene
         Game.TakeReceived();
         sent.Clear();
     }
+
+    /// <summary>
+    /// Logged in, the server puts me in room bfid (base 2, round 1 of 8, rule1 1, the IP check
+    /// fangzb), watching seat 0.
+    /// </summary>
+    public static void EnterRoom(int bfid, int bfidx, int fangzb)
+    {
+        Login();
+        MessageDate msg = HallMsg.NewMsg(3, 31);
+        foreach (int val in new int[] { bfid, bfidx, 123456, 2, 1, 8, 1, fangzb })
+        {
+            msg.WriteInt32(val);
+        }
+        msg.WriteSByte(0);
+        Push(msg);
+        ClearSent();
+    }
+
+    /// <summary>
+    /// The server seats a player (3_34) and gives the details (2_11): nick "me" for me, else
+    /// "p" and the seat; ready and on line.
+    /// </summary>
+    public static void Seat(sbyte site, int uid, int ip, int score)
+    {
+        MessageDate msg = HallMsg.NewMsg(3, 34);
+        msg.WriteSByte(0);
+        msg.WriteSByte(site);
+        msg.WriteInt32(uid);
+        msg.WriteString(string.Empty);
+        Push(msg);
+        msg = HallMsg.NewMsg(2, 11);
+        msg.WriteSByte(site);
+        msg.WriteInt32(uid);
+        msg.WriteString(uid == MyUid ? "me" : "p" + site);
+        msg.WriteString(string.Empty);
+        msg.WriteSByte(1);
+        msg.WriteInt32(ip);
+        msg.WriteInt32(score);
+        msg.WriteSByte(0);
+        msg.WriteSByte(1);
+        Push(msg);
+    }
 }

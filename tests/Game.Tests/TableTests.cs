@@ -18,34 +18,10 @@ public class TableTests
     /// </summary>
     static void Table(sbyte mySite)
     {
-        Scene.Login();
-        MessageDate msg = HallMsg.NewMsg(3, 31);
-        foreach (int val in new int[] { 601, 1, 123456, 2, 1, 8, 1, 0 })
-        {
-            msg.WriteInt32(val);
-        }
-        msg.WriteSByte(0);
-        Scene.Push(msg);
+        Scene.EnterRoom(601, 1, 0);
         for (sbyte site = 0; site < 4; site++)
         {
-            int uid = site == mySite ? GlobalData.Self.MyUID : 3000 + site;
-            msg = HallMsg.NewMsg(3, 34);
-            msg.WriteSByte(0);
-            msg.WriteSByte(site);
-            msg.WriteInt32(uid);
-            msg.WriteString(string.Empty);
-            Scene.Push(msg);
-            msg = HallMsg.NewMsg(2, 11);
-            msg.WriteSByte(site);
-            msg.WriteInt32(uid);
-            msg.WriteString("p" + site);
-            msg.WriteString(string.Empty);
-            msg.WriteSByte(1);
-            msg.WriteInt32(0);
-            msg.WriteInt32(100);
-            msg.WriteSByte(0);
-            msg.WriteSByte(1);
-            Scene.Push(msg);
+            Scene.Seat(site, site == mySite ? GlobalData.Self.MyUID : 3000 + site, 0, 100);
         }
         GlobalData.Self.settingConfig.chupai = 0;
         Scene.ClearSent();
