@@ -307,8 +307,8 @@ public class HallMsg
 
     /// <summary>
     /// The login's answer: val (1 logged in), my uid (a guest gets one here), nick, avatar, ip
-    /// and the server's time. Logged in, the user is stored and the hall shown; else the login
-    /// screen comes back.
+    /// and the server's time. Logged in, the user is stored and the hall shown in place of the
+    /// login screen; else the login screen comes back.
     /// </summary>
     private void Msg_2_1(MessageDate msg)
     {
@@ -326,6 +326,7 @@ public class HallMsg
         if (val == 1)
         {
             StreamHelper.Self.SaveUserInfo(login);
+            Ui_hall_Login.StaticHide();
             Ui_hall_main.Self.Show();
         }
         else

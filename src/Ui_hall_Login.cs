@@ -73,6 +73,14 @@ public class Ui_hall_Login : UIBase
         GlobalData.Self.LoginUserInfo = user;
         StreamHelper.Self.SaveUserInfo(user);
         Hide();
-        VelnetraSDK.Self.CallLogin();
+        // The table game loads once a run; after that a login only asks the game server again.
+        if (HallMsg.Self.currGameMsg == null)
+        {
+            VelnetraSDK.Self.CallLogin();
+        }
+        else
+        {
+            HallMsg.Self.AskLoginGame(HallMsg.Self.currGameMsg);
+        }
     }
 }

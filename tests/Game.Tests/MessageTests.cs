@@ -281,6 +281,36 @@ public class MessageTests
     }
 
     [Fact]
+    public void RefusedLoginThenGuestClickOnlyAsksLoginAgain()
+    {
+        Scene.Login();
+        MessageDate refused = HallMsg.NewMsg(2, 1);
+        refused.WriteInt32(0);
+        refused.WriteInt32(0);
+        refused.WriteString(string.Empty);
+        refused.WriteString(string.Empty);
+        refused.WriteInt32(0);
+        refused.WriteInt64(0);
+        Scene.Push(refused);
+        Assert.True(Ui_hall_Login.Self.Visible);
+        Scene.PushLogin();
+        Assert.False(Ui_hall_Login.Self.Visible);
+        Assert.True(Ui_hall_main.Self.Visible);
+
+        Scene.Push(refused);
+        Scene.ClearSent();
+        Click(Ui_hall_Login.Self, "root/btn_guest");
+        Scene.Step(Scene.Dt);
+        Assert.NotNull(Scene.Sent(2, 1));
+        Assert.Null(Scene.Sent(2, 1, 0.2));
+        Assert.Null(Scene.Sent(1, 1, 0));
+        Scene.EnterRoom(Bfid, Bfidx, 0);
+        Scene.Seat(1, 2001, 11, 0);
+        Assert.NotNull(Scene.Sent(2, 11));
+        Assert.Null(Scene.Sent(2, 11, 0.2));
+    }
+
+    [Fact]
     public void RecordScreensStartReplayAndMenuEndsIt()
     {
         Scene.Login();

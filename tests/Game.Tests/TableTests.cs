@@ -327,8 +327,16 @@ public class TableTests
             rec.uarr[uid.ToString()] = new user_Record() { uid = uid, site = (sbyte)s, nick = "p" + s, thead = string.Empty };
         }
         rec.replayData[1] = Record(2, opers, new sbyte[] { 2, 12, 22 });
+        rec.replayData[2] = Record(2, new sbyte[][] { new sbyte[] { 0, (sbyte)_PaiOper.CHUPAI, 41, 0 } }, new sbyte[] { 3 });
         GlobalData.Self.CurrRecordArr.arr["77"] = rec;
 
+        // The no-winner effect's placeholder exists before a replay's start hides it.
+        Active("root/keyPoint/tEffect0/Huang");
+        // Round 2 left by the menu during its deal: none of it comes back in round 1's table.
+        new ReplayMessge().Replayer("77", 2);
+        Scene.Step(2f);
+        Ui_game_Main.Self.TranSelf.FindChild("root/TopRightAnchor/sp_menu").gameObject.SendMessage("OnClick");
+        Ui_game_menu.Self.TranSelf.FindChild("root/btn_leave").gameObject.SendMessage("OnClick");
         new ReplayMessge().Replayer("77", 1);
         Assert.True(Until(() => Row("tDachu0").Count == 1, 12f));
         Assert.Equal(43, Row("tDachu0")[0].PaiVal);
@@ -343,6 +351,7 @@ public class TableTests
         Assert.True(Until(() => Active("root/keyPoint/tEffect0/Huang"), 12f));
         Assert.Contains(27, Vals(Row("tDachu1")));
         Assert.Equal(new List<int> { 2, 12, 22, 27, 43 }, Vals(Enumerable.Range(0, 4).SelectMany(s => Row("tDachu" + s)).ToList()));
+        Assert.Equal(52, Enumerable.Range(0, 4).Sum(s => Row("tHands" + s).Count + Row("tCpg" + s).Count));
 
         Ui_game_Main.Self.TranSelf.FindChild("root/TopRightAnchor/sp_menu").gameObject.SendMessage("OnClick");
         Ui_game_menu.Self.TranSelf.FindChild("root/btn_leave").gameObject.SendMessage("OnClick");

@@ -58,7 +58,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Wakes behaviours that became active, or tells enabled ones they were disabled.
+        /// Wakes behaviours that became active, or ends the coroutines of those that became
+        /// inactive and tells enabled ones they were disabled.
         /// </summary>
         internal void ActivityChanged(bool before)
         {
@@ -107,6 +108,11 @@ namespace UnityEngine
             foreach (Component c in components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
+                if (mb != null)
+                {
+                    // As in Unity, deactivating an object ends its behaviours' coroutines for good.
+                    mb.EndCoroutines();
+                }
                 if (mb != null && mb.awoken && mb.enabled)
                 {
                     Player.Invoke(mb, "OnDisable");
@@ -216,11 +222,7 @@ namespace UnityEngine
             MonoBehaviour mb = comp as MonoBehaviour;
             if (mb != null)
             {
-                foreach (Coroutine co in mb.coroutines)
-                {
-                    co.done = true;
-                }
-                mb.coroutines.Clear();
+                mb.EndCoroutines();
                 if (mb.awoken)
                 {
                     Player.Invoke(mb, "OnDestroy");

@@ -204,6 +204,15 @@ namespace UnityEngine
             return co;
         }
 
+        internal void EndCoroutines()
+        {
+            foreach (Coroutine co in coroutines)
+            {
+                co.done = true;
+            }
+            coroutines.Clear();
+        }
+
 
     }
 }

@@ -70,7 +70,6 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour mb in now)
             {
-                // A coroutine waits while its object is inactive and goes on when it is active.
                 if (!mb.IsDestroyed && mb.gameObject.activeInHierarchy)
                 {
                     foreach (Coroutine co in mb.coroutines.ToArray())
