@@ -108,12 +108,13 @@ namespace UnityEngine
             foreach (Component c in components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
-                if (mb != null)
+                if (mb == null)
                 {
-                    // As in Unity, deactivating an object ends its behaviours' coroutines for good.
-                    mb.EndCoroutines();
+                    continue;
                 }
-                if (mb != null && mb.awoken && mb.enabled)
+                // As in Unity, deactivating an object ends its behaviours' coroutines for good.
+                mb.EndCoroutines();
+                if (mb.awoken && mb.enabled)
                 {
                     Player.Invoke(mb, "OnDisable");
                 }
