@@ -38,6 +38,7 @@ public class Ui_game_Main:UIBase
 
     private GameObject SysNotice;
     private UILabel lb_sysnotice;
+    private Sequence noticeSeq = null;
     #endregion
     private int tmpTime;
     public Ui_game_Main()
@@ -120,8 +121,13 @@ public class Ui_game_Main:UIBase
             // Notices that arrive while the table is hidden are dropped.
             if (self.Visible)
             {
-                // Hide first, so an empty string just clears any notice that is showing.
+                // Hide first and stop the last notice's scroll, so an empty string just clears any
+                // notice that is showing.
                 self.SysNotice.SetActive(false);
+                if (self.noticeSeq != null)
+                {
+                    self.noticeSeq.Kill();
+                }
                 if (string.IsNullOrEmpty(str))
                 {
                     return;
@@ -133,6 +139,7 @@ public class Ui_game_Main:UIBase
                 float animTime = 5 + str.Length * 0.5f;
                 self.SysNotice.SetActive(true);
                 Sequence seq = DOTween.Sequence();
+                self.noticeSeq = seq;
                 seq.Append(self.lb_sysnotice.transform.DOLocalMoveX(moveX, animTime).SetEase(Ease.Linear));
                 // The panel is hidden when the move ends.
                 seq.InsertCallback(animTime, () =>

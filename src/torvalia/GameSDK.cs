@@ -1135,9 +1135,9 @@ namespace torvalia
             if (data.deskstate <= 10 || data.deskstate >= 55)
             {
                 //倒牌
-                Reconnect_oper item = data.operList[data.operList.Count - 2];
+                Reconnect_oper item = data.operList.Count > 1 ? data.operList[data.operList.Count - 2] : null;
                 sbyte[] huArr = new sbyte[4];
-                if (item.oper == _PaiOper.HU && item.site == item.hold)
+                if (item != null && item.oper == _PaiOper.HU && item.site == item.hold)
                 { huArr[item.site] = item.pai_val; }
                 _HandsPai.Self.SetLeftPai(data.handsArr, huArr);
                 _DeskPai.Self.SetLeftPai(data.leftArr);

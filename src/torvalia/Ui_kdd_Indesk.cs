@@ -63,7 +63,8 @@ namespace torvalia
         void OnClick_Site(GameObject go)
         {
             // The seat is taken from the object name, so markers must keep the sp_siteN names. The
-            // panel hides after any click, and InSite shows it again on refusal.
+            // panel hides on any click, and InSite shows it again on refusal.
+            Hide();
             switch (go.name)
             {
                 case "sp_site0":
@@ -81,7 +82,6 @@ namespace torvalia
                 default:
                     break;
             }
-            Hide();
         }
         void InSite(int site)
         {

@@ -196,6 +196,16 @@ namespace torvalia {
 
                 }
 
+                for (int i = 0; i < sp_handsPaiArr.Length; i++)
+                {
+                    this.sp_handsPaiArr[i].gameObject.SetActive(false);
+                }
+
+                for (int i = 0; i < sp_cpgPaiArr.Length; i++)
+                {
+                    this.sp_cpgPaiArr[i].gameObject.SetActive(false);
+                }
+
                 string tmpKey = GlobalData.Self.LoginUserInfo.uid.ToString();
                 if (tmpBfRecord.uarr.ContainsKey(tmpKey))
                 {
@@ -205,11 +215,6 @@ namespace torvalia {
                     tmpUrecord.GetTcpPaiArr();
 
                     //手牌
-
-                    for (int i = 0; i < sp_handsPaiArr.Length; i++)
-                    {
-                        this.sp_handsPaiArr[i].gameObject.SetActive(false);
-                    }
 
                     if (tmpUrecord.tcp_handsPai != null)
                     {
@@ -236,11 +241,6 @@ namespace torvalia {
                                 this.sp_handsPaiArr[i].spriteName = currPai.ToString();
                             }
                         }
-                    }
-
-                    for (int i = 0; i < sp_cpgPaiArr.Length; i++)
-                    {
-                        this.sp_cpgPaiArr[i].gameObject.SetActive(false);
                     }
 
                     if (tmpUrecord.tcp_cpgPai != null)

@@ -414,7 +414,7 @@ namespace torvalia
             int btnnum = int.Parse(btn.name);
 
             // While held, this shows the tiles that can win. Releasing hides them again.
-            if (btnnum == 6 && DeskData.Self.isTingpai[DeskHelper.Self.MySite])
+            if (DeskData.Self.isTingpai[DeskHelper.Self.MySite])
             {
                 if (val)
                 {
@@ -631,6 +631,10 @@ namespace torvalia
                 foreach (var d in paiArr)
                 {
                     d.color = new Color(1, 1, 1, 1);
+                    d.enabled = false;
+                }
+                foreach (var d in flgArr)
+                {
                     d.enabled = false;
                 }
                 int count = 0;

@@ -108,7 +108,7 @@ namespace torvalia
         void InitAllPos()
         {
             // 第0排的第0个牌坐标
-            Vector3 firstpos = (((cnRowNum) * xoffset - cnRowNum * xoffset) / 2f);
+            Vector3 firstpos = ((xoffset - cnRowNum * xoffset) / 2f);
             for (int r = 0; r < cnRowNum; r++)
             {
                 for (int l = 0; l < cnLayerNum; l++)

@@ -133,6 +133,7 @@ public class MessageTests
         Assert.True(Ui_hall_Tip.Self.Visible);
         Assert.Equal("IP相似或地理位置太近的玩家无法进入同一个牌桌。", Text(Ui_hall_Tip.Self, "root/lb_content"));
         Assert.Null(Scene.Sent(3, 34, 0.3));
+        Assert.True(Ui_kdd_Indesk.Self.Visible);
 
         MessageDate msg = HallMsg.NewMsg(3, 34);
         msg.WriteSByte(1);

@@ -113,6 +113,9 @@ public class TableTests
             }
         }
         Assert.Equal(Enumerable.Range(77, 53), taken);
+        // each side's wall is centred on its key point
+        Transform side1 = GameRunObj.Self.Tranself.Find("root/desk/ani1/tDesk1/kp");
+        Assert.Equal(0f, side1.GetChild(0).localPosition.x + side1.GetChild(33).localPosition.x, 3);
         Assert.Null(Scene.Sent(4, 10, 0.1));
 
         Scene.Step(1.5f);
@@ -264,6 +267,19 @@ public class TableTests
         Assert.True(Ui_game_Main.Self.TranSelf.FindChild("root/bottomRightAnchor/sp_Ting").gameObject.activeSelf);
         Assert.True(Ui_kdd_uiGameOper.Self.Visible);
         Assert.True(Ui_kdd_uiGameOper.Self.TranSelf.FindChild("left/btns/Grid/3").gameObject.activeSelf);
+
+        // between hands, before any operation: my hand shows and the next-round button waits
+        data = new reConnectData() { dijin = 2, currju = 4, deskstate = 10, zhuangsite = 0, curropt = 60 };
+        data.currjifen = new int[] { 110, 90, 100, 100 };
+        data.saizi = Dice;
+        for (int s = 0; s < 4; s++)
+        {
+            data.handsArr[s] = mine.Take(13).ToList();
+        }
+        GameSDK.Self.G_Reconnect(data);
+        Scene.Step(0.5f);
+        Assert.Equal(mine.Take(13).Select(v => (int)v), Vals(Row("tHands0")));
+        Assert.True(Ui_game_Main.Self.TranSelf.FindChild("root/bottomRightAnchor/sp_next").gameObject.activeSelf);
     }
 
     [Fact]

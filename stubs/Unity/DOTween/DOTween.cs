@@ -206,6 +206,15 @@ namespace DG.Tweening
         }
     }
 
+    public static class TweenExtensions
+    {
+        // Stops the tween where it is; its complete callback does not run.
+        public static void Kill(this Tween t)
+        {
+            t.killed = true;
+        }
+    }
+
     /// <summary>
     /// The DO... shortcuts on Transform.
     /// </summary>
