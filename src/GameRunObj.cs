@@ -10,12 +10,12 @@ public class GameRunObj : MonoBehaviour
     {
         get { return self; }
     }
-    public Transform Tranself;
+    public Transform TranSelf;
     public Transform root;
     void Awake()
     {
         self = this;
-        Tranself = transform;
-        root = Tranself.FindChild("root");
+        TranSelf = transform;
+        root = TranSelf.FindChild("root");
     }
 }

@@ -79,9 +79,9 @@ public class HttpHelper : MonoBehaviour
                 // still holding a slot.
                 if (!tmp.task.outtime)
                 {
-                    tmp.task.starttime += Time.deltaTime;
+                    tmp.task.elapsedTime += Time.deltaTime;
                     // Seconds accumulated from frame time, so a paused app does not advance it.
-                    if (tmp.task.starttime > 5)
+                    if (tmp.task.elapsedTime > 5)
                     {
                         tmp.task.outtime = true;
 						HallMsg.Self.httpSendBug(new BugData() {des = "http cmd out time 5s no return",id=3,url=currTask[i].task.url_get
@@ -139,7 +139,7 @@ public class HttpDownRun
 }
 public class downTask
 {
-    public float starttime = 0;
+    public float elapsedTime = 0;
     public bool outtime = false;
     public WWWForm form = null;
     public string url = null;

@@ -230,10 +230,10 @@ public class StreamHelper
 			// The cache key is the uid, not the url, so a uid whose avatar url changed still gets
 			// the cached image.
 			string fileName =tmpUinfo.uid.ToString();
-			Texture2D text = ResHelper.Self.LoadUrlImg(fileName);
-            if (text != null)
+			Texture2D tex = ResHelper.Self.LoadUrlImg(fileName);
+            if (tex != null)
             {
-                headImg.mainTexture = text;
+                headImg.mainTexture = tex;
             }
             else
             {

@@ -281,9 +281,9 @@ public class Ui_game_Main:UIBase
 
 		// The backdrop appears at once, but the results button appears only after the 2-second
 		// wait.
-		VelnetraSDK.Self.StartCoroutine(wiatShowZhanji());
+		VelnetraSDK.Self.StartCoroutine(waitShowZhanji());
     }
-	IEnumerator wiatShowZhanji(){
+	IEnumerator waitShowZhanji(){
 		//等2秒显示===大结算时如果点击聊天框===个性化设置界面会覆盖掉牌桌界面
 		yield return new WaitForSeconds (2.0f);
 		ShowNextOrZhanji ();

@@ -43,12 +43,12 @@ public class Ui_game_Replaypause : UIBase
     private void OnClick_pause(GameObject go)
     {
         isPause = !isPause;
-        set(isPause);
+        SetPauseIcon(isPause);
     }
     /// <summary>
     /// "icon_break0" is shown while paused and "icon_break1" while playing.
     /// </summary>
-    private void set(bool ispause)
+    private void SetPauseIcon(bool ispause)
     {
 
         if (ispause) {
@@ -63,7 +63,7 @@ public class Ui_game_Replaypause : UIBase
     {
         // Every time it is shown, the replay starts unpaused with the matching icon.
         isPause = false;
-        set(isPause);
+        SetPauseIcon(isPause);
         base.Show();
     }
     public override void Hide()

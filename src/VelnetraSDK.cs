@@ -48,7 +48,7 @@ public class VelnetraSDK : MonoBehaviour
   
             }
 	}
-	float listTickTime = 0;
+	float lastTickTime = 0;
 	void Update () 
 	{
 		if (Input.GetKeyDown(KeyCode.Escape) && OnReturnClick != null)
@@ -56,9 +56,9 @@ public class VelnetraSDK : MonoBehaviour
 			OnReturnClick();
 		}
 		// Fires at most once per frame, so a long stall is not caught up with several ticks.
-		if (Time.time - listTickTime > 1)
+		if (Time.time - lastTickTime > 1)
 		{
-			listTickTime = Time.time;
+			lastTickTime = Time.time;
 			if (OnTimeTickCount != null)
 			{
 				OnTimeTickCount();

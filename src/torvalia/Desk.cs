@@ -42,7 +42,7 @@ namespace torvalia
 
         private void loadGame()
         {
-            Transform trans = GameRunObj.Self.Tranself.Find("root/desk");
+            Transform trans = GameRunObj.Self.TranSelf.Find("root/desk");
             deskAni = trans.FindChild("ani1").GetComponent<Animation>();
             lb_time = trans.FindChild("center/lb_time").GetComponent<UILabel>();
             for (int i = 0; i < 4; i++)

@@ -225,11 +225,11 @@ namespace torvalia
                 // only if it is still visible. A tile that has already been discarded or hidden is
                 // left alone.
                 if (lastSelectPai != null && lastSelectPai.Visible)
-                { lastSelectPai.ISelected = false; }
+                { lastSelectPai.IsSelected = false; }
                 lastSelectPai = value;
                 if (value != null)
                 {
-                    value.ISelected = true;
+                    value.IsSelected = true;
                     _DachuPai.Self.FindPaiChangecol(value.PaiVal);
                     _CpgPai.Self.FindPaiChangecol(value.PaiVal);
                     // Ready-hand hints for the selected tile appear only while it is my turn to
@@ -303,14 +303,14 @@ namespace torvalia
                     break;
                 case 1://mouse enter
                     SoundHelper.Self.PlaySound("mouseIn", 3, 1, 1.5f);
-                    val.ISelected = true;
+                    val.IsSelected = true;
                     _DachuPai.Self.FindPaiChangecol(val.PaiVal);
                     _CpgPai.Self.FindPaiChangecol(val.PaiVal);
                     if (CurrAiPlayer.CanChuPai)
                     { _HandsPai.Self.ShowSelectTingPai(val); }
                     break;
                 case 2://mouse out
-                    val.ISelected = false;
+                    val.IsSelected = false;
                     _PaiArr.ReColor();
                     Ui_kdd_uiGameOper.Self.HideTingArr();
                     break;

@@ -157,7 +157,7 @@ namespace torvalia
             transform.localPosition = pos;
         }
 
-        public bool ISelected
+        public bool IsSelected
         {
             get { return selected; }
             set

@@ -12,7 +12,7 @@ namespace torvalia
     public class ReplayMessge :IGameReplay
     {
 
-        runStata currRunState;
+        runState currRunState;
         int currOperIdx;
         public string currBfid = string.Empty;
         public int currju;
@@ -147,7 +147,7 @@ namespace torvalia
                 tmpUserArr[tmpVal.site] = tmpVal;
             }
             Ui_kdd_user.Self.ShowReplay(tmpUserArr, replayData.zhuangsite, replayData.beginjifen);
-            currRunState = runStata.fapai;
+            currRunState = runState.fapai;
             ReplaySDK.Self.StartCoroutine(run());
         }
 
@@ -166,18 +166,18 @@ namespace torvalia
                 }
                 switch (currRunState)
                 {
-                    case runStata.Locked:
+                    case runState.Locked:
                         break;
-                    case runStata.fapai:
-                        currRunState = runStata.Locked;
+                    case runState.fapai:
+                        currRunState = runState.Locked;
                         Replay_Fapai();
                         break;
-                    case runStata.daopai:
-                        currRunState = runStata.Locked;
+                    case runState.daopai:
+                        currRunState = runState.Locked;
                         ReplaySDK.Self.StartCoroutine(playDaopaiAni());
                         break;
-                    case runStata.oper:
-                        currRunState = runStata.Locked;
+                    case runState.oper:
+                        currRunState = runState.Locked;
                         // When the actions run out, the state moves to daopai and the leftover
                         // cards are revealed.
                         if (currOperIdx < replayData.operList.Count)
@@ -187,11 +187,11 @@ namespace torvalia
                         }
                         else
                         {
-                            currRunState = runStata.daopai;
+                            currRunState = runState.daopai;
                         }
                         break;
-                    case runStata.end:
-                        currRunState = runStata.Locked;
+                    case runState.end:
+                        currRunState = runState.Locked;
                         if (replayData.end_type == 1)
                         {
 
@@ -325,7 +325,7 @@ namespace torvalia
 
             // Action replay resumes right after the 53 deal entries.
             currOperIdx = 53;
-            currRunState = runStata.oper;
+            currRunState = runState.oper;
         }
         IEnumerator playlzAni(sbyte laizi)
         {
@@ -338,7 +338,7 @@ namespace torvalia
             {
                 _HandsPai.Self.RePlay_SortHandsPai(i);
             }
-            currRunState = runStata.oper;
+            currRunState = runState.oper;
         }
         public void Replay_oper(Reconnect_oper tmpoper)
         {
@@ -393,11 +393,11 @@ namespace torvalia
                     _PaiArr.UnLockColor();
                     _EffectHelper.Self.HideCurrDachu();
                     // The hu animation is not awaited, so the state is released right away.
-                    currRunState = runStata.oper;
+                    currRunState = runState.oper;
                     break;
                 case _PaiOper.ZHAHU:
                     _PaiArr.ReColor();
-                    currRunState = runStata.oper;
+                    currRunState = runState.oper;
                     break;
                 case _PaiOper.SUANFEN:
                     // For SUANFEN, hold is an index into changefenArr. An index outside the
@@ -407,7 +407,7 @@ namespace torvalia
                 case _PaiOper.FANLAIZI:
                     break;
                 default:
-                    currRunState = runStata.oper;
+                    currRunState = runState.oper;
                     break;
             }
         }
@@ -430,7 +430,7 @@ namespace torvalia
             }
             
             yield return new WaitForSeconds(1f);
-            currRunState = runStata.oper;
+            currRunState = runState.oper;
         }
 
         IEnumerator playOperAni(sbyte playerSite, _PaiOper oper, sbyte pai)
@@ -446,7 +446,7 @@ namespace torvalia
                 _DachuPai.Self.Hide();
             }
             yield return new WaitForSeconds(1f);
-            currRunState = runStata.oper;
+            currRunState = runState.oper;
         }
         IEnumerator playLzgangAni(sbyte playerSite, _PaiOper oper, sbyte pai)
         {
@@ -454,7 +454,7 @@ namespace torvalia
             _BuhuaPai.Self.ShowOper(playerSite, oper, pai);
             _HandsPai.Self.RePlay_SortHandsPai(playerSite);
             yield return new WaitForSeconds(1f);
-            currRunState = runStata.oper;
+            currRunState = runState.oper;
         }
         public void G_Qipai(Reconnect_oper tmpoper)
         {
@@ -478,36 +478,36 @@ namespace torvalia
                 _HandsPai.Self.RePlay_Qipai(playerSite, oper, pai);
             }
             yield return new WaitForSeconds(1f);
-            currRunState = runStata.oper;
+            currRunState = runState.oper;
         }
         IEnumerator playDaopaiAni()
         {
             yield return new WaitForSeconds(0.5f);
             if (DeskData.Self.CurrHuSite > -1)
-                _HandsPai.Self.Repaly_PlayEnd(DeskData.Self.CurrHuSite, true);
+                _HandsPai.Self.Replay_PlayEnd(DeskData.Self.CurrHuSite, true);
 
             yield return new WaitForSeconds(0.5f);
             for (sbyte i = 0; i < 4; i++)
             {
                 if (i != DeskData.Self.CurrHuSite)
                 {
-                    _HandsPai.Self.Repaly_PlayEnd(i);
+                    _HandsPai.Self.Replay_PlayEnd(i);
                 }
             }
             yield return new WaitForSeconds(0.5f);
             // Leftover cards are laid out from the seat after the winner. With no winner (-1),
             // (-1+1)%4 starts at seat 0.
             sbyte currsite = (sbyte)((DeskData.Self.CurrHuSite + 1) % 4);
-            foreach (IndexPai tmphu in replayData.leftArr)
+            foreach (IndexPai item in replayData.leftArr)
             {
-                _DachuPai.Self.PlayEnd(currsite, tmphu.paiVal);
+                _DachuPai.Self.PlayEnd(currsite, item.paiVal);
                 currsite = (sbyte)((currsite + 1) % 4);
                 // Yields one frame each time the layout wraps back to seat 0.
                 if (currsite == 0)
                     yield return 0;
             }
             yield return new WaitForSeconds(1f);
-            currRunState = runStata.end;
+            currRunState = runState.end;
         }
         IEnumerator laterPiaofen(sbyte piaofenidx)
         {
@@ -526,13 +526,13 @@ namespace torvalia
                 Ui_kdd_user.Self.ShowPiaofen(i, changefen[i]);
             }
             yield return new WaitForSeconds(1f);
-            currRunState = runStata.oper;
+            currRunState = runState.oper;
         }
 
 
     }
 
-    public enum runStata
+    public enum runState
     {
         /// <summary>
         /// Locked means waiting for the current animation to restore the state.

@@ -85,8 +85,7 @@ namespace torvalia
         }
         void InSite(int site)
         {
-            // Despite its name, true means the seat is refused.
-            bool iscan=false;//是否被限制坐下
+            bool isRefused=false;//是否被限制坐下
             // The IP comparison runs only when the room has fangzb set to 1.
             if(GlobalData.Self.CurrBf_Room.fangzb == 1)//房间开启IP检测
             {
@@ -97,12 +96,12 @@ namespace torvalia
                 {
                     if (tmpuser != null && tmpuser.ip == selfip)
                     {
-                        iscan =true;
+                        isRefused =true;
                         break;
                     }
                 }
             }
-            if (iscan)
+            if (isRefused)
             {
                 Ui_hall_Tip.Self.Show("IP相似或地理位置太近的玩家无法进入同一个牌桌。", string.Empty, 1, null, "确定", "取消");
                 Show();

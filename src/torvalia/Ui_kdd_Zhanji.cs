@@ -14,7 +14,7 @@ namespace torvalia {
         private GameObject btnShare;
         private UILabel lb_roomNumber;
         private UILabel lb_gameName;
-        private UILabel lb_difnen;
+        private UILabel lb_difen;
         private UILabel lb_ju;
         private UILabel lb_fangzhu;
         private Ui_zhanjiUserInfo[] ui_zhanjiUserInfo;
@@ -64,7 +64,7 @@ namespace torvalia {
 
             this.lb_roomNumber = this.TranSelf.FindChild("root/info/lbid").GetComponent<UILabel>();
             this.lb_gameName = this.TranSelf.FindChild("root/info/lbname").GetComponent<UILabel>();
-            this.lb_difnen = this.TranSelf.FindChild("root/info/lbdifen").GetComponent<UILabel>();
+            this.lb_difen = this.TranSelf.FindChild("root/info/lbdifen").GetComponent<UILabel>();
             this.lb_ju = this.TranSelf.FindChild("root/info/lbju").GetComponent<UILabel>();
             this.lb_fangzhu = this.TranSelf.FindChild("root/info/lbowner").GetComponent<UILabel>();
 
@@ -120,7 +120,7 @@ namespace torvalia {
 
                 this.lb_roomNumber.text = tmpBfRecord.bfpwd.ToString();
                 this.lb_gameName.text = DataHelpher.GameWanfaTxt(tmpBfRecord.rule1);
-                this.lb_difnen.text = tmpBfRecord.dijin.ToString();
+                this.lb_difen.text = tmpBfRecord.dijin.ToString();
                 this.lb_ju.text = tmpBfRecord.currju.ToString();
                 this.lb_fangzhu.text = tmpBfRecord.hostnick;
                 if (tmpBfRecord.paytype == 0)

@@ -19,7 +19,7 @@ namespace torvalia
         private Ui_jiesanPlayerItem[] ui_jiesanPlayerItemArr = new Ui_jiesanPlayerItem[4];
 
 
-        private int beginTime;
+        private int leftTime;
         private bool isDaojishi;
 
         private bool flg_needHide;
@@ -82,14 +82,14 @@ namespace torvalia
         {
             if (isDaojishi)
             {
-                this.beginTime--;
+                this.leftTime--;
                 // Hide clears isDaojishi, so the countdown stops at zero. The label is still
                 // written once more with "0s" after hiding.
-                if (beginTime == 0)
+                if (leftTime == 0)
                 {
                     this.Hide();
                 }
-                this.lb_time.text = beginTime + "s";
+                this.lb_time.text = leftTime + "s";
             }
         }
 
@@ -183,8 +183,8 @@ namespace torvalia
             this.Show();
             // The countdown must be set before Set runs, because Set may start the delayed hide,
             // and isDaojishi turns on ticking only after the time value is valid.
-            this.beginTime = data.time;
-            this.lb_time.text = beginTime + "s";
+            this.leftTime = data.time;
+            this.lb_time.text = leftTime + "s";
             this.isDaojishi = true;
             Set(data);
 

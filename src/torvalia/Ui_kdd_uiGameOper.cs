@@ -609,8 +609,8 @@ namespace torvalia
             {
                 int index = int.Parse(obj.name);
                 int operIndex = index / 4;
-                int paiType = OperIndex[operIndex];
-                _PlayerOper operData = GameSDK.Self.GetPlayerCanOper()[paiType];
+                int operListIndex = OperIndex[operIndex];
+                _PlayerOper operData = GameSDK.Self.GetPlayerCanOper()[operListIndex];
                 GameSDK.Self.G_OperRet(new _PlayerOper(operData.Psite, operData.PaiOper, operData.PaiVal, 0));
             }
             /// <summary>
@@ -627,7 +627,7 @@ namespace torvalia
                 List<_PlayerOper> showArr = GameSDK.Self.GetPlayerCanOper();
                 OperIndex = idx;
                 Color32 cWhite = new Color32(255, 255, 255, 255);
-                Color32 cRed = new Color32(255, 255, 0, 255);
+                Color32 cYellow = new Color32(255, 255, 0, 255);
                 foreach (var d in paiArr)
                 {
                     d.color = new Color(1, 1, 1, 1);
@@ -654,15 +654,15 @@ namespace torvalia
                         paiArr[paiIndex + 2].spriteName = (showArr[dex].PaiVal + 2).ToString();
                         if (showArr[dex].PaiOper == _PaiOper.CHI_L)
                         {
-                            paiArr[paiIndex].color = cRed;
+                            paiArr[paiIndex].color = cYellow;
                         }
                         else if (showArr[dex].PaiOper == _PaiOper.CHI_M)
                         {
-                            paiArr[paiIndex + 1].color = cRed;
+                            paiArr[paiIndex + 1].color = cYellow;
                         }
                         else if (showArr[dex].PaiOper == _PaiOper.CHI_R)
                         {
-                            paiArr[paiIndex + 2].color = cRed;
+                            paiArr[paiIndex + 2].color = cYellow;
                         }
                         count++;
                     }
@@ -689,7 +689,7 @@ namespace torvalia
                                     flgArr[paiIndex + n].enabled = true;
                                 }
                             }
-                            paiArr[paiIndex + 3].color = cRed;
+                            paiArr[paiIndex + 3].color = cYellow;
                         }
                         else if (showArr[dex].PaiOper == _PaiOper.AGANG)
                         {

@@ -594,26 +594,26 @@ namespace torvalia
         /// </summary>
         private sbyte getIdx(sbyte c1, sbyte c2)
         {
-            sbyte rtrslult = -1;
+            sbyte result = -1;
             for (int idx = 1; idx < Hupai.CNMAXRENNUM; idx++)
             {
                 if ((c1 + idx) % 4 == c2)
                 {
                     if (idx == 1)
                     {
-                        rtrslult = 2;
+                        result = 2;
                     }
                     if (idx == 2)
                     {
-                        rtrslult = 1;
+                        result = 1;
                     }
                     if (idx == 3)
                     {
-                        rtrslult = 0;
+                        result = 0;
                     }
                 }
             }
-            return rtrslult;
+            return result;
         }
         /// <summary>
         /// Turns the top tile of every concealed four face up. angArr is not read.

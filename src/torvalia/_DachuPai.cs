@@ -103,7 +103,7 @@ namespace torvalia
 
             for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
-                midPos[i] = GameRunObj.Self.Tranself.Find(string.Format("root/keyPoint/tMid{0}",i));
+                midPos[i] = GameRunObj.Self.TranSelf.Find(string.Format("root/keyPoint/tMid{0}",i));
             }
             AllPai = new List<Majiang>[Hupai.CNMAXRENNUM];
             allPaiPos = new Vector3[cnColNum * cnRowNum * cnLayNum];

@@ -39,7 +39,7 @@ namespace torvalia
 
         private void loadGame()
         {
-            Transform trans = GameRunObj.Self.Tranself;
+            Transform trans = GameRunObj.Self.TranSelf;
             for (int i = 0; i < 4; i++)
             {
                 effectPoint[i] = trans.Find("root/keyPoint/tEffect" + i);

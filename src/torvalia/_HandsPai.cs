@@ -810,7 +810,7 @@ namespace torvalia
             PlaySound("daopai", 0.2f);
         }
 
-        public void Repaly_PlayEnd(sbyte playerSite, bool start1 = false)
+        public void Replay_PlayEnd(sbyte playerSite, bool start1 = false)
         {
             keyPoint[0].localRotation = Quaternion.Euler(new Vector3(90, 0, 0));
             keyPoint[1].localRotation = Quaternion.Euler(new Vector3(90, -90f, 0));
@@ -936,7 +936,7 @@ namespace torvalia
                 {
                     if (mj.Visible)
                     {
-                        mj.ISelected = false;
+                        mj.IsSelected = false;
                         mj.EventsEnable = val;
                     }
                 }
@@ -1301,14 +1301,14 @@ namespace torvalia
 
         public void ReFapai(sbyte psite, List<sbyte> pailist, Reconnect_oper lastopt)
         {
-            bool needAti = false;
+            bool needAni = false;
             sbyte lastPai = 0;
             int cnPai = pailist.Count;
             // 3n+2 tiles means the player holds a drawn tile. For the own seat, its value comes
             // from the last FAPAI_2 sent to this seat, or else from the last list entry.
             if (cnPai % 3 == 2)
             {
-                needAti = true;
+                needAni = true;
                 if (psite == DeskHelper.Self.MySite)
                 {
                     if (lastopt != null && lastopt.oper == _PaiOper.FAPAI_2 && lastopt.site == DeskHelper.Self.MySite)
@@ -1323,7 +1323,7 @@ namespace torvalia
                 }
             }
 
-            if (needAti)
+            if (needAni)
             {
                 if (psite == DeskHelper.Self.MySite)
                 {

@@ -42,7 +42,7 @@ namespace torvalia
             keyPoint = new Transform[paths.Length];
             for (int i = 0; i < paths.Length; i++)
             {
-                keyPoint[i] = GameRunObj.Self.Tranself.Find(paths[i]);
+                keyPoint[i] = GameRunObj.Self.TranSelf.Find(paths[i]);
                 keyPoint[i].localPosition = poss[i];
             }
         }

@@ -64,7 +64,7 @@ public class TableTests
     /// </summary>
     static List<Majiang> Row(string name)
     {
-        Transform t = GameRunObj.Self.Tranself.Find("root/keyPoint/" + name);
+        Transform t = GameRunObj.Self.TranSelf.Find("root/keyPoint/" + name);
         List<Majiang> list = new List<Majiang>();
         for (int i = 0; i < t.childCount; i++)
         {
@@ -92,7 +92,7 @@ public class TableTests
 
     static bool Active(string path)
     {
-        return GameRunObj.Self.Tranself.Find(path).gameObject.activeSelf;
+        return GameRunObj.Self.TranSelf.Find(path).gameObject.activeSelf;
     }
 
     [Fact]
@@ -106,7 +106,7 @@ public class TableTests
         List<int> taken = new List<int>();
         for (int k = 0; k < 136; k++)
         {
-            Transform kp = GameRunObj.Self.Tranself.Find("root/desk/ani1/tDesk" + k / 34 + "/kp");
+            Transform kp = GameRunObj.Self.TranSelf.Find("root/desk/ani1/tDesk" + k / 34 + "/kp");
             if (!kp.GetChild(k % 34).gameObject.activeSelf)
             {
                 taken.Add(k);
@@ -114,7 +114,7 @@ public class TableTests
         }
         Assert.Equal(Enumerable.Range(77, 53), taken);
         // each side's wall is centred on its key point
-        Transform side1 = GameRunObj.Self.Tranself.Find("root/desk/ani1/tDesk1/kp");
+        Transform side1 = GameRunObj.Self.TranSelf.Find("root/desk/ani1/tDesk1/kp");
         Assert.Equal(0f, side1.GetChild(0).localPosition.x + side1.GetChild(33).localPosition.x, 3);
         Assert.Null(Scene.Sent(4, 10, 0.1));
 
@@ -157,7 +157,7 @@ public class TableTests
         Assert.Equal(25, drawn.PaiVal);
 
         drawn.gameObject.SendMessage("OnMouseUpAsButton");
-        Assert.True(drawn.ISelected);
+        Assert.True(drawn.IsSelected);
         Assert.Null(Scene.Sent(4, 21, 0.2));
         drawn.gameObject.SendMessage("OnMouseUpAsButton");
         MessageDate msg = Scene.Sent(4, 21);
