@@ -2,17 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using torvalia;
 
-// Namespaces that the first commit's usings name; nothing of ours belongs in them.
-namespace AssemblyCSharp
-{
-}
-namespace yunclient
-{
-}
-namespace yunclient.yunhevce
-{
-}
-
 /// <summary>
 /// The type numbers of VelnetraSDK.CallPlatform_API (1 is the package info, asked by
 /// StreamHelper.GetPacketInfo).

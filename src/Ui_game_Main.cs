@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using AssemblyCSharp;
 using LitJson;
 using DG.Tweening;
 using System.Collections;

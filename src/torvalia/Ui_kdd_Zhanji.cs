@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using yunclient.yunhevce;
-using yunclient;
 
 
 namespace torvalia {

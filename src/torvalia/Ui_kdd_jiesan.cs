@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using yunclient.yunhevce;
-using yunclient;
 
 namespace torvalia
 {

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace torvalia
 {
     /// <summary>
-    /// My seat's rules: the count of my tiles and what I may do on my turn or on another's tile
-    /// (design.md, the table's rules). GameSDK makes a new one for each hand.
+    /// My seat's rules: the count of my tiles and what I may do on my turn or on another's tile.
+    /// GameSDK makes a new one for each hand.
     /// </summary>
     public class _AiPlayer
     {
