@@ -104,7 +104,7 @@ public class GlobalData
     /// </summary>
     public string IntToIpServerOnly(int ip)
     {
-        return new System.Net.IPAddress((long)(uint)ip).ToString();
+        return new System.Net.IPAddress((uint)ip).ToString();
     }
     #endregion
 

@@ -139,8 +139,7 @@ public class user_Record : UserBase
         {
             return;
         }
-        int pos = 0;
-        pos = copyPart(pos, tcp_handsPai);
+        int pos = copyPart(0, tcp_handsPai);
         copyPart(pos, tcp_cpgPai);
     }
     private int copyPart(int pos, byte[] to)

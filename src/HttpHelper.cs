@@ -53,9 +53,8 @@ public class HttpHelper : MonoBehaviour
                 currTask.Insert(0, new HttpDownRun(tmp));
             }
         }
-        int tcnnet = currTask.Count;
         // Walks backwards so RemoveAt(i) does not shift entries not yet visited.
-        for (int i = tcnnet - 1; i > -1; i--)
+        for (int i = currTask.Count - 1; i > -1; i--)
         {
             HttpDownRun tmp = currTask[i];
             if (tmp.www.isDone)

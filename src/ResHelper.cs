@@ -33,8 +33,7 @@ public class ResHelper
         {
             majiangPrefab = Resources.Load<GameObject>("Game/majiang");
         }
-        GameObject go = Object.Instantiate<GameObject>(majiangPrefab);
-        return go.GetComponent<Majiang>();
+        return Object.Instantiate<GameObject>(majiangPrefab).GetComponent<Majiang>();
     }
 
     /// <summary>

@@ -159,8 +159,7 @@ public class StreamHelper
         PacketInfo _packet = null;
         try
         {
-            string json = string.Empty;
-            json = VelnetraSDK.CallPlatform_API("com.galsania.u3dpackage.utils.U3dUtils", 1, "{\"object\":\"VelnetraSDK\",\"funName\":\"PlatCallUnity3d_API\"}");
+            string json = VelnetraSDK.CallPlatform_API("com.galsania.u3dpackage.utils.U3dUtils", 1, "{\"object\":\"VelnetraSDK\",\"funName\":\"PlatCallUnity3d_API\"}");
             // A null or empty reply leaves the result null.
             if (json != null && json.Length > 0)
             {
@@ -180,8 +179,7 @@ public class StreamHelper
         // Only the first image stored under a key is kept. Later downloads for the same key do not
         // replace it.
         if (!PlayerPrefs.HasKey(key)){
-            byte[] pngTexBytes = www.bytes;
-            string s = Convert.ToBase64String(pngTexBytes);
+            string s = Convert.ToBase64String(www.bytes);
             PlayerPrefs.SetString(key, s);// 存储该字符串      
             www.Dispose();
         }

@@ -155,8 +155,7 @@ public class Ui_game_Main:UIBase
         {
             // This reads the battery capacity file as an integer from 0 to 100. Where the file is
             // missing or unreadable, -1 is returned and callers hide the slider.
-            string s = System.IO.File.ReadAllText("/sys/class/power_supply/battery/capacity");
-            return int.Parse(s);
+            return int.Parse(System.IO.File.ReadAllText("/sys/class/power_supply/battery/capacity"));
         }
         catch (Exception ex)
         {

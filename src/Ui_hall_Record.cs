@@ -68,8 +68,7 @@ public class Ui_hall_Record : UIBase
             t.FindChild("lb_pwd").GetComponent<UILabel>().text = rec.Value.bfpwd.ToString();
             t.FindChild("lb_wanfa").GetComponent<UILabel>().text = DataHelpher.GameWanfaTxt(rec.Value.rule1);
             t.FindChild("lb_ju").GetComponent<UILabel>().text = rec.Value.currju.ToString();
-            UILabel lb_score = t.FindChild("lb_score").GetComponent<UILabel>();
-            lb_score.text = rec.Value.uarr.ContainsKey(myKey) ? rec.Value.uarr[myKey].jifen.ToString() : string.Empty;
+            t.FindChild("lb_score").GetComponent<UILabel>().text = rec.Value.uarr.ContainsKey(myKey) ? rec.Value.uarr[myKey].jifen.ToString() : string.Empty;
             UIEventListener.Get(go).onClick = OnClick_item;
             itemArr.Add(go);
         }

@@ -136,7 +136,6 @@ namespace torvalia
         }
         private void event_PlayerChanged(sbyte site, Desk_Event type)
         {
-            GameUserInfo user = DeskHelper.Self.PlayerArr[site];
             switch (type)
             {
                 case Desk_Event.Indesk:
@@ -715,8 +714,7 @@ namespace torvalia
             if (flg)
             {
                 //remove winning action
-                int i = CurrAiPlayer.AllCanOper.Count - 1;
-                for (int j = i; j > -1; j--)
+                for (int j = CurrAiPlayer.AllCanOper.Count - 1; j > -1; j--)
                 {
                     if (CurrAiPlayer.AllCanOper[j].PaiOper == _PaiOper.HU)
                     { CurrAiPlayer.AllCanOper.RemoveAt(j); }

@@ -92,8 +92,7 @@ namespace torvalia
             {
                 // Leftover cards carry no seat, so the seat is -1. Only the value and the 16-bit
                 // index are read.
-                IndexPai arg = new IndexPai(-1, readdata.ReadSByte(), readdata.ReadInt16());
-                replayData.leftArr.Add(arg);
+                replayData.leftArr.Add(new IndexPai(-1, readdata.ReadSByte(), readdata.ReadInt16()));
             }
             byte changefenCount = readdata.ReadByte();
             for (int i = 0; i < changefenCount; i++)
@@ -104,8 +103,7 @@ namespace torvalia
                     // Each per-seat entry starts with one byte that is skipped, followed by a
                     // 32-bit score delta.
                     readdata.ReadSByte();
-                    int tmpval = readdata.ReadInt32();
-                    changefen[j] = tmpval;
+                    changefen[j] = readdata.ReadInt32();
                 }
                 replayData.changefenArr.Add(changefen);
             }
@@ -223,7 +221,6 @@ namespace torvalia
                 sbyte playerSite = replayData.operList[i].site;
                 sbyte pai_val = replayData.operList[i].pai_val;
                 short paiIndex = replayData.operList[i].pai_index;
-                sbyte hold = replayData.operList[i].hold;
                 paiArr.Add(new IndexPai(playerSite, pai_val, paiIndex));
             }
 
@@ -271,7 +268,7 @@ namespace torvalia
                         nowPaiIdx++;
                         fapaiNum++;
                     }
-                    _HandsPai.Self.RePlay_Fapai(nowPlayerIndex, (sbyte)((round * 4) + 1), 4);
+                    _HandsPai.Self.RePlay_Fapai(nowPlayerIndex, round * 4 + 1, 4);
 
                     nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % 4);
 

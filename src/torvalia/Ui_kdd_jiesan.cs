@@ -95,12 +95,12 @@ namespace torvalia
 
         private void OnClick_btn_ok(GameObject go)
         {
-            HallMsg.Self.send_3_40(1, GlobalData.Self.currBF_id, GlobalData.Self.CurrBf_Room.bfidx, (sbyte)DeskHelper.Self.MySite);
+            HallMsg.Self.send_3_40(1, GlobalData.Self.currBF_id, GlobalData.Self.CurrBf_Room.bfidx, DeskHelper.Self.MySite);
         }
 
         private void OnClick_btn_no(GameObject go)
         {
-            HallMsg.Self.send_3_40(2, GlobalData.Self.currBF_id, GlobalData.Self.CurrBf_Room.bfidx, (sbyte)DeskHelper.Self.MySite);
+            HallMsg.Self.send_3_40(2, GlobalData.Self.currBF_id, GlobalData.Self.CurrBf_Room.bfidx, DeskHelper.Self.MySite);
         }
 
 

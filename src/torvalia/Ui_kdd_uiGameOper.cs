@@ -707,7 +707,7 @@ namespace torvalia
                 }
                 // Width scales with the group count, clamped to 1 through 4. For example, 2 groups
                 // gives t = 1/3, x = -135 and width = 393.
-                float t = Mathf.InverseLerp(1, 4, (float)count);
+                float t = Mathf.InverseLerp(1, 4, count);
                 paiRoot.localPosition = new Vector3(Mathf.Lerp(-50, -305, t), 0, 0);
                 back.width = (int)Mathf.Lerp(230, 720, t);
                 objSelf.SetActive(true);

@@ -627,7 +627,7 @@ namespace torvalia
                     if (currOper[i][j].PaiOper == _PaiOper.AGANG)
                     {
                         sbyte begindx = (sbyte)(j * cnOperPai);
-                        AllPai[i][(int)(begindx + 3)].TurnRound = false;
+                        AllPai[i][begindx + 3].TurnRound = false;
                     }
                 }
             }

@@ -116,7 +116,7 @@ namespace torvalia
                     int index = r * cnLayerNum + l;
                     // Each row steps by xoffset and each layer by yoffset, and these positions are
                     // shared as local positions by all four sides.
-                    allPaiPos[index] = xoffset * (float)r + yoffset * (float)l + firstpos;
+                    allPaiPos[index] = xoffset * r + yoffset * l + firstpos;
                 }
             }
         }
@@ -142,12 +142,11 @@ namespace torvalia
 
         void InitAllPai()
         {
-            int numofPerLayer = cnRowNum;
             // AllPai is filled side by side, so tile (station, r, l) ends up at station*34 + r*2 +
             // l. SetSaiziArr relies on this layout.
             for (sbyte station = 0; station < cnRundeskNum; station++)
             {
-                for (int r = 0; r < numofPerLayer; r++)
+                for (int r = 0; r < cnRowNum; r++)
                 {
                     for (int l = 0; l < cnLayerNum; l++)
                     {

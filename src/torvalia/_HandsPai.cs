@@ -402,8 +402,7 @@ namespace torvalia
                 // tiles, 14 % 3 == 2.
                 if (GetHandsPaiIndex(playerSite).Count % 3 == 2)
                 {
-                    Majiang tmp = AllPai[playerSite][cnPaiNum - 1];
-                    AllPai[playerSite].Insert(0, tmp);
+                    AllPai[playerSite].Insert(0, AllPai[playerSite][cnPaiNum - 1]);
                     AllPai[playerSite].RemoveAt(AllPai[playerSite].Count - 1);
                 }
                 for (int i = 0; i < cnPaiNum; i++)
@@ -429,8 +428,7 @@ namespace torvalia
                     BubbleSort(playerSite);
                     if (GetHandsPaiIndex(playerSite).Count % 3 == 2)
                     {
-                        Majiang tmp = AllPai[playerSite][cnPaiNum - 1];
-                        AllPai[playerSite].Insert(0, tmp);
+                        AllPai[playerSite].Insert(0, AllPai[playerSite][cnPaiNum - 1]);
                         AllPai[playerSite].RemoveAt(AllPai[playerSite].Count - 1);
                     }
                     for (int i = 0; i < cnPaiNum; i++)
