@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using TW_Frame;
 
 namespace torvalia
 {
@@ -16,7 +17,7 @@ namespace torvalia
         public Animation deskAni;
 
         private UILabel lb_time;
-        private GameObject[] obj_light = new GameObject[4];
+        private GameObject[] obj_light = new GameObject[Hupai.CNMAXRENNUM];
         private UISprite[] sp_saizi = new UISprite[2];
         private GameObject obj_glass;
 
@@ -45,7 +46,7 @@ namespace torvalia
             Transform trans = GameRunObj.Self.TranSelf.Find("root/desk");
             deskAni = trans.FindChild("ani1").GetComponent<Animation>();
             lb_time = trans.FindChild("center/lb_time").GetComponent<UILabel>();
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 obj_light[i] = trans.FindChild("center/light" + i).gameObject;
             }
@@ -68,7 +69,7 @@ namespace torvalia
         {
             time = 0;
             lb_time.text = string.Empty;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 obj_light[i].SetActive(false);
             }
@@ -82,7 +83,7 @@ namespace torvalia
         /// </summary>
         public void ShowOperLight(sbyte site)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 obj_light[i].SetActive(i == site);
             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using TW_Frame;
 
 namespace torvalia
 {
@@ -81,7 +82,7 @@ namespace torvalia
         public void Init()
         {
             CurrDeskShow = new sbyte[46];
-            isTingpai = new bool[4];
+            isTingpai = new bool[Hupai.CNMAXRENNUM];
             LaiziArr = new List<sbyte>();
             CanHuArr = new List<sbyte>();
             CantPengArr = new List<sbyte>();

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using TW_Frame;
 
 namespace torvalia
 {
@@ -526,7 +527,7 @@ namespace torvalia
             // block of 4 tiles, which is 3 × 4 × 4 = 48 tiles.
             for (int round = 0; round < 3; round++)
             {
-                for (sbyte i = 0; i < 4; i++)
+                for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
                 {
                     for (int fapaiNum = 0; fapaiNum < 4; fapaiNum++)
                     {
@@ -534,7 +535,7 @@ namespace torvalia
                         nowPaiIdx++;
                     }
                     _HandsPai.Self.Fapai(nowPlayerIndex, round * 4 + 1, 4);
-                    nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % 4);
+                    nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % Hupai.CNMAXRENNUM);
                     yield return new WaitForSeconds(aniDeltaTime);
                 }
             }
@@ -547,9 +548,9 @@ namespace torvalia
             _HandsPai.Self.Fapai(paiArr[nowPaiIdx].playerSite, 13, 1);
             _HandsPai.Self.Fapai(paiArr[nowPaiIdx + 4].playerSite, 0, 1);
             nowPaiIdx++;
-            nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % 4);
+            nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % Hupai.CNMAXRENNUM);
             // The local zhuangSite is advanced here but is not read again in this coroutine.
-            zhuangSite = (sbyte)((zhuangSite + 1) % 4);
+            zhuangSite = (sbyte)((zhuangSite + 1) % Hupai.CNMAXRENNUM);
             yield return new WaitForSeconds(aniDeltaTime);
 
             // The three seats after the dealer each receive one more tile, bringing them to 13.
@@ -560,7 +561,7 @@ namespace torvalia
                 _DeskPai.Self.Fapai(paiArr[nowPaiIdx].paiIndex);
                 nowPaiIdx++;
                 _HandsPai.Self.Fapai(nowPlayerIndex, 13, 1);
-                nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % 4);
+                nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % Hupai.CNMAXRENNUM);
                 yield return new WaitForSeconds(aniDeltaTime);
             }
 
@@ -946,7 +947,7 @@ namespace torvalia
         {
             yield return new WaitForSeconds(2);
             SoundHelper.Self.PlaySound("getcoin2", 3, 1, 1.5f);
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 DeskHelper.Self.SetJifen(i, data.defen[i]);
                 Ui_kdd_user.Self.ShowPiaofen(i, data.change[i]);
@@ -965,19 +966,19 @@ namespace torvalia
         {
             if (DeskData.Self.CurrHuSite > -1)
             { _HandsPai.Self.PlayEnd(DeskData.Self.CurrHuSite, true); }
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 if (i != DeskData.Self.CurrHuSite)
                 { _HandsPai.Self.PlayEnd(i, false); }
             }
             // The leftover wall tiles are laid out in turn starting from the seat after the
             // winner. If there is no winner, CurrHuSite is -1 and the layout starts at seat 0.
-            sbyte currsite = (sbyte)((DeskData.Self.CurrHuSite + 1) % 4);
+            sbyte currsite = (sbyte)((DeskData.Self.CurrHuSite + 1) % Hupai.CNMAXRENNUM);
             foreach (IndexPai item in left)
             {
                 _DeskPai.Self.Fapai(item.paiIndex);
                 _DachuPai.Self.PlayEnd(currsite, item.paiVal);
-                currsite = (sbyte)((currsite + 1) % 4);
+                currsite = (sbyte)((currsite + 1) % Hupai.CNMAXRENNUM);
             }
             Ui_game_Main.Self.ShowNextOrZhanji();
         }
@@ -989,19 +990,19 @@ namespace torvalia
             { _HandsPai.Self.PlayEnd(DeskData.Self.CurrHuSite, true); }
 
             yield return new WaitForSeconds(0.5f);
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 if (i != DeskData.Self.CurrHuSite)
                 { _HandsPai.Self.PlayEnd(i, false); }
             }
             yield return new WaitForSeconds(0.5f);
 
-            sbyte currsite = (sbyte)((DeskData.Self.CurrHuSite + 1) % 4);
+            sbyte currsite = (sbyte)((DeskData.Self.CurrHuSite + 1) % Hupai.CNMAXRENNUM);
             foreach (IndexPai item in left)
             {
                 _DeskPai.Self.Fapai(item.paiIndex);
                 _DachuPai.Self.PlayEnd(currsite, item.paiVal);
-                currsite = (sbyte)((currsite + 1) % 4);
+                currsite = (sbyte)((currsite + 1) % Hupai.CNMAXRENNUM);
                 // The coroutine yields one frame after every four tiles, so the reveal is spread
                 // out over time.
                 if (currsite == 0)
@@ -1025,7 +1026,7 @@ namespace torvalia
 
             Ui_game_Main.Self.SetJushu();
             Ui_game_Visitor.Self.Show();
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 DeskHelper.Self.SetJifen(i, data.currjifen[i]);
             }
@@ -1034,7 +1035,7 @@ namespace torvalia
             // reconnect code below.
             if (data.deskstate > 10 && data.deskstate < 55)
             {
-                for (sbyte i = 0; i < 4; i++)
+                for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
                 {
                     DeskHelper.Self.SetReadyState(i, ReadyState.begin);
                 }
@@ -1079,7 +1080,7 @@ namespace torvalia
             if (DeskHelper.Self.MySite > -1)
             { CurrAiPlayer.ReFapai(data.handsArr[DeskHelper.Self.MySite]); }
 
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             { _HandsPai.Self.ReFapai(i, data.handsArr[i], lastoper); }
 
             foreach (var item in data.operList)
@@ -1134,7 +1135,7 @@ namespace torvalia
             {
                 //倒牌
                 Reconnect_oper item = data.operList.Count > 1 ? data.operList[data.operList.Count - 2] : null;
-                sbyte[] huArr = new sbyte[4];
+                sbyte[] huArr = new sbyte[Hupai.CNMAXRENNUM];
                 if (item != null && item.oper == _PaiOper.HU && item.site == item.hold)
                 { huArr[item.site] = item.pai_val; }
                 _HandsPai.Self.SetLeftPai(data.handsArr, huArr);

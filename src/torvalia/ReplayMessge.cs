@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using TW_Frame;
 
 namespace torvalia
 {
@@ -18,7 +19,7 @@ namespace torvalia
         public int currju;
         public ReplayData replayData;
         public BF_Record currbf_Record;
-        int[] currdefen = new int[4];
+        int[] currdefen = new int[Hupai.CNMAXRENNUM];
         user_Record[] tmpUserArr;//按位置排序的user
         public ReplayMessge()
         {
@@ -66,11 +67,11 @@ namespace torvalia
             }
 
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 replayData.beginjifen[i] = readdata.ReadInt32();
             }
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 replayData.endjifen[i] = readdata.ReadInt32();
             }
@@ -97,8 +98,8 @@ namespace torvalia
             byte changefenCount = readdata.ReadByte();
             for (int i = 0; i < changefenCount; i++)
             {
-                int[] changefen = new int[4];
-                for (int j = 0; j < 4; j++)
+                int[] changefen = new int[Hupai.CNMAXRENNUM];
+                for (int j = 0; j < Hupai.CNMAXRENNUM; j++)
                 {
                     // Each per-seat entry starts with one byte that is skipped, followed by a
                     // 32-bit score delta.
@@ -137,7 +138,7 @@ namespace torvalia
 
             Ui_game_Main.Self.ShowReplay(currbf_Record.bfid, currbf_Record.bfpwd, currbf_Record.dijin, currju, replayData.maxJu, currbf_Record.rule1);
 
-            tmpUserArr = new user_Record[4];
+            tmpUserArr = new user_Record[Hupai.CNMAXRENNUM];
             foreach(var tmpVal in currbf_Record.uarr.Values)
             {
                 // Assumes every site is 0–3 and unique. A duplicate site overwrites the earlier
@@ -258,7 +259,7 @@ namespace torvalia
             {
 
                 //四家各派4张
-                for (sbyte i = 0; i < 4; i++)
+                for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
                 {
                     //写入自己的牌库
                     int fapaiNum = 0;
@@ -270,7 +271,7 @@ namespace torvalia
                     }
                     _HandsPai.Self.RePlay_Fapai(nowPlayerIndex, round * 4 + 1, 4);
 
-                    nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % 4);
+                    nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % Hupai.CNMAXRENNUM);
 
                     yield return new WaitForSeconds(aniDeltaTime);
                 }
@@ -287,7 +288,7 @@ namespace torvalia
             // The index advances only once here. The loop below then covers 49–51, and card 52 was
             // already dealt above.
             nowPaiIdx++;
-            nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % 4);
+            nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % Hupai.CNMAXRENNUM);
 
             yield return new WaitForSeconds(aniDeltaTime);
 
@@ -297,7 +298,7 @@ namespace torvalia
                 nowPaiIdx++;
                 //写入自己的牌库
                 _HandsPai.Self.RePlay_Fapai(nowPlayerIndex, 13, 1);
-                nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % 4);
+                nowPlayerIndex = (sbyte)((nowPlayerIndex + 1) % Hupai.CNMAXRENNUM);
 
                 yield return new WaitForSeconds(aniDeltaTime);
             }
@@ -306,7 +307,7 @@ namespace torvalia
             Desk.Self.ShowGlass();
             //每家自己的牌理好
 
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 _HandsPai.Self.RePlay_SortHandsPai(i);
             }
@@ -331,7 +332,7 @@ namespace torvalia
             yield return new WaitForSeconds(1.5f);
             _HandsPai.Self.SetLaizi(DeskData.Self.LaiziArr);
 
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 _HandsPai.Self.RePlay_SortHandsPai(i);
             }
@@ -484,7 +485,7 @@ namespace torvalia
                 _HandsPai.Self.Replay_PlayEnd(DeskData.Self.CurrHuSite, true);
 
             yield return new WaitForSeconds(0.5f);
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 if (i != DeskData.Self.CurrHuSite)
                 {
@@ -494,11 +495,11 @@ namespace torvalia
             yield return new WaitForSeconds(0.5f);
             // Leftover cards are laid out from the seat after the winner. With no winner (-1),
             // (-1+1)%4 starts at seat 0.
-            sbyte currsite = (sbyte)((DeskData.Self.CurrHuSite + 1) % 4);
+            sbyte currsite = (sbyte)((DeskData.Self.CurrHuSite + 1) % Hupai.CNMAXRENNUM);
             foreach (IndexPai item in replayData.leftArr)
             {
                 _DachuPai.Self.PlayEnd(currsite, item.paiVal);
-                currsite = (sbyte)((currsite + 1) % 4);
+                currsite = (sbyte)((currsite + 1) % Hupai.CNMAXRENNUM);
                 // Yields one frame each time the layout wraps back to seat 0.
                 if (currsite == 0)
                     yield return 0;
@@ -509,7 +510,7 @@ namespace torvalia
         IEnumerator laterPiaofen(sbyte piaofenidx)
         {
             int[] changefen = replayData.changefenArr[piaofenidx];
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 // Mutates currdefen, which is also replayData.beginjifen, so the totals build up
                 // over the score events.
@@ -518,7 +519,7 @@ namespace torvalia
             SoundHelper.Self.PlaySound("getcoin2", 3, 1, 1.5f);
             Ui_kdd_user.Self.ShowReplay(tmpUserArr, replayData.zhuangsite, currdefen);
 
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 Ui_kdd_user.Self.ShowPiaofen(i, changefen[i]);
             }
@@ -545,13 +546,13 @@ namespace torvalia
         public sbyte end_type;
         public sbyte maxJu;
         public sbyte[] saizi = new sbyte[4];
-        public int[] beginjifen = new int[4];
-        public int[] endjifen = new int[4];
+        public int[] beginjifen = new int[Hupai.CNMAXRENNUM];
+        public int[] endjifen = new int[Hupai.CNMAXRENNUM];
         public sbyte zhuangsite = -1;
         /// <summary>
         /// Never filled during decoding.
         /// </summary>
-        public List<sbyte>[] handsArr = new List<sbyte>[4];
+        public List<sbyte>[] handsArr = new List<sbyte>[Hupai.CNMAXRENNUM];
         public List<int[]> changefenArr = new List<int[]>();
         public List<Reconnect_oper> operList = new List<Reconnect_oper>();
         public List<IndexPai> leftArr = new List<IndexPai>();

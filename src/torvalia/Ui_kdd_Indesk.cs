@@ -1,5 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
+using TW_Frame;
 
 namespace torvalia
 {
@@ -9,7 +10,7 @@ namespace torvalia
         /// <summary>
         /// One clickable seat marker per seat, named sp_site0 to sp_site3.
         /// </summary>
-        GameObject[] obj_site = new GameObject[4];
+        GameObject[] obj_site = new GameObject[Hupai.CNMAXRENNUM];
         public Ui_kdd_Indesk()
         {
         }
@@ -121,7 +122,7 @@ namespace torvalia
             }
             else
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
                 {
                     if (DeskHelper.Self.PlayerArr[i] == null)
                     {

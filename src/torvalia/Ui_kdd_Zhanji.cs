@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using TW_Frame;
 
 
 namespace torvalia {
@@ -67,8 +68,8 @@ namespace torvalia {
             this.lb_fangzhu = this.TranSelf.FindChild("root/info/lbowner").GetComponent<UILabel>();
 
             //玩家信息
-            this.ui_zhanjiUserInfo = new Ui_zhanjiUserInfo[4];
-            for (int i = 0; i < 4; i++)
+            this.ui_zhanjiUserInfo = new Ui_zhanjiUserInfo[Hupai.CNMAXRENNUM];
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 ui_zhanjiUserInfo[i] = new Ui_zhanjiUserInfo(
                 TranSelf.FindChild("root/info/uarr/user" + i)
@@ -167,7 +168,7 @@ namespace torvalia {
                 // SetFlag is called in sequence, so a later call overrides an earlier one: a
                 // viewer who is also top winner or biggest loser shows the highlight rather than
                 // the own-seat background.
-                for (sbyte i = 0; i < 4; i++)
+                for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
                 {
                     this.ui_zhanjiUserInfo[i].Set(tmpList[i]);
 

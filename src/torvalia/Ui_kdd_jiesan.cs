@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
+using TW_Frame;
 
 namespace torvalia
 {
@@ -14,7 +15,7 @@ namespace torvalia
         private GameObject btn_no;
         private GameObject lb_wait;
         private UILabel lb_time;
-        private Ui_jiesanPlayerItem[] ui_jiesanPlayerItemArr = new Ui_jiesanPlayerItem[4];
+        private Ui_jiesanPlayerItem[] ui_jiesanPlayerItemArr = new Ui_jiesanPlayerItem[Hupai.CNMAXRENNUM];
 
 
         private int leftTime;
@@ -69,7 +70,7 @@ namespace torvalia
 
             lb_time = TranSelf.FindChild("root/lb_time").GetComponent<UILabel>();
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 ui_jiesanPlayerItemArr[i] = new Ui_jiesanPlayerItem(TranSelf.FindChild("root/player/playe" + i));
             }
@@ -142,7 +143,7 @@ namespace torvalia
                 }
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 // Assumes PlayerArr and stateArr each hold four entries in seat order.
                 this.ui_jiesanPlayerItemArr[i].Set(DeskHelper.Self.PlayerArr[i], data.stateArr[i]);

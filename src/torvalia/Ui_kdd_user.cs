@@ -1,4 +1,5 @@
 using UnityEngine;
+using TW_Frame;
 
 namespace torvalia
 {
@@ -9,14 +10,14 @@ namespace torvalia
     /// </summary>
     public class Ui_kdd_user : UIBase
     {
-        private GameObject[] obj_user = new GameObject[4];
-        private UITexture[] tex_head = new UITexture[4];
-        private UILabel[] lb_nick = new UILabel[4];
-        private UILabel[] lb_score = new UILabel[4];
-        private GameObject[] obj_zhuang = new GameObject[4];
-        private GameObject[] obj_light = new GameObject[4];
-        private UILabel[] lb_piaofen = new UILabel[4];
-        private GameObject[] obj_speaker = new GameObject[4];
+        private GameObject[] obj_user = new GameObject[Hupai.CNMAXRENNUM];
+        private UITexture[] tex_head = new UITexture[Hupai.CNMAXRENNUM];
+        private UILabel[] lb_nick = new UILabel[Hupai.CNMAXRENNUM];
+        private UILabel[] lb_score = new UILabel[Hupai.CNMAXRENNUM];
+        private GameObject[] obj_zhuang = new GameObject[Hupai.CNMAXRENNUM];
+        private GameObject[] obj_light = new GameObject[Hupai.CNMAXRENNUM];
+        private UILabel[] lb_piaofen = new UILabel[Hupai.CNMAXRENNUM];
+        private GameObject[] obj_speaker = new GameObject[Hupai.CNMAXRENNUM];
 
         public Ui_kdd_user()
         {
@@ -49,7 +50,7 @@ namespace torvalia
         {
             formName = "kdd_user";
             base.LoadGame();
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 Transform t = TranSelf.FindChild("root/user" + i);
                 obj_user[i] = t.gameObject;
@@ -69,7 +70,7 @@ namespace torvalia
         /// </summary>
         private void event_PlayerChanged(sbyte site, Desk_Event type)
         {
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 SetUser(i);
             }
@@ -98,7 +99,7 @@ namespace torvalia
         /// </summary>
         public void Init()
         {
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 obj_zhuang[i].SetActive(false);
                 obj_light[i].SetActive(false);
@@ -111,7 +112,7 @@ namespace torvalia
         public override void Show()
         {
             base.Show();
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 SetUser(i);
             }
@@ -120,7 +121,7 @@ namespace torvalia
         public void SetZhuang(sbyte site)
         {
             int index = GameSDK.Self.GetIndexBySite(site);
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 obj_zhuang[i].SetActive(i == index);
             }
@@ -129,7 +130,7 @@ namespace torvalia
         public void ShowOperLight(sbyte site)
         {
             int index = GameSDK.Self.GetIndexBySite(site);
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 obj_light[i].SetActive(i == index);
             }
@@ -147,7 +148,7 @@ namespace torvalia
 
         public void HidePiaofen()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 lb_piaofen[i].gameObject.SetActive(false);
             }
@@ -158,7 +159,7 @@ namespace torvalia
         /// </summary>
         public void ShowSpeaker(int uid)
         {
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 GameUserInfo user = DeskHelper.Self.PlayerArr[i];
                 if (user != null && user.uid == uid)
@@ -170,7 +171,7 @@ namespace torvalia
 
         public void HideSpeaker()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 obj_speaker[i].SetActive(false);
             }
@@ -181,7 +182,7 @@ namespace torvalia
         /// </summary>
         public void ShowReplay(user_Record[] users, sbyte zhuang, int[] scores)
         {
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 int index = GameSDK.Self.GetIndexBySite(i);
                 obj_user[index].SetActive(true);

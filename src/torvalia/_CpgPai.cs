@@ -597,7 +597,7 @@ namespace torvalia
             sbyte result = -1;
             for (int idx = 1; idx < Hupai.CNMAXRENNUM; idx++)
             {
-                if ((c1 + idx) % 4 == c2)
+                if ((c1 + idx) % Hupai.CNMAXRENNUM == c2)
                 {
                     if (idx == 1)
                     {

@@ -82,7 +82,7 @@ namespace torvalia
             "root/desk/ani1/tDesk3/kp",
             };
 
-            Vector3[] bpos = new Vector3[4]
+            Vector3[] bpos = new Vector3[cnRundeskNum]
             {
             new Vector3(0,0,0),
             new Vector3(0,0,0),
@@ -282,7 +282,7 @@ namespace torvalia
                 min = saizi[1];
             }
             // 计算逆时针
-            int headsite = (zhuangSite + sum-1) % 4;
+            int headsite = (zhuangSite + sum-1) % cnRundeskNum;
 
             // min is the smaller die (1..6; the starting 7 is above any die face), so n is 10..15
             // and dagang stays within 133, below the hard-coded 135.

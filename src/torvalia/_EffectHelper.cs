@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using TW_Frame;
 
 namespace torvalia
 {
@@ -13,7 +14,7 @@ namespace torvalia
         private const float operTime = 1.5f;
         private static readonly Vector3 currOffset = new Vector3(0, 0.3f, 0);
 
-        private Transform[] effectPoint = new Transform[4];
+        private Transform[] effectPoint = new Transform[Hupai.CNMAXRENNUM];
         private Transform currDachu;
         private Transform currRoot;
 
@@ -40,7 +41,7 @@ namespace torvalia
         private void loadGame()
         {
             Transform trans = GameRunObj.Self.TranSelf;
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 effectPoint[i] = trans.Find("root/keyPoint/tEffect" + i);
             }
@@ -60,7 +61,7 @@ namespace torvalia
 
         private void StopAll()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < Hupai.CNMAXRENNUM; i++)
             {
                 for (int j = 0; j < effectPoint[i].childCount; j++)
                 {

@@ -67,7 +67,7 @@ namespace torvalia
         public static void UnloadGame()
         {
             _UnloadGame();
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < cnRundeskNum; i++)
             {
                 foreach (var mj in self.AllPai[i])
                 {
@@ -87,10 +87,10 @@ namespace torvalia
             Vector3[] poss = { new Vector3(2.0f, 0.21f, -3.7f), new Vector3(3.7f, 0.21f, 2f), new Vector3(-2f, 0.21f, 3.7f), new Vector3(-3.7f, 0.21f, -2f) };
             InitKeyPoint(names, poss);
 
-            AllPai = new List<Majiang>[4];
+            AllPai = new List<Majiang>[cnRundeskNum];
             allPaiPos = new Vector3[cnPaiNum];
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < cnRundeskNum; i++)
             {
                 AllPai[i] = new List<Majiang>();
             }
@@ -116,7 +116,7 @@ namespace torvalia
 
         private void InitAllPai()
         {
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < cnRundeskNum; i++)
             {
                 for (int j = 0; j < cnPaiNum; j++)
                 {
@@ -158,7 +158,7 @@ namespace torvalia
 
         public void WakeUp()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < cnRundeskNum; i++)
             {
                 foreach (var pai in AllPai[i])
                 {
@@ -169,7 +169,7 @@ namespace torvalia
 
         public void Show()
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < cnRundeskNum; i++)
             {
                 foreach (var pai in AllPai[i])
                 {
@@ -239,7 +239,7 @@ namespace torvalia
                 }
             }
 
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < cnRundeskNum; i++)
             {
                 for (int j = 0; j < cnPaiNum; j++)
                 {
@@ -1043,8 +1043,8 @@ namespace torvalia
         }
         public void Replay_SetPlayerHandsPai(sbyte zhuangSite, List<IndexPai> paiArr)
         {
-            int[] start = new int[4];
-            for (int i = 0; i < 4; i++)
+            int[] start = new int[cnRundeskNum];
+            for (int i = 0; i < cnRundeskNum; i++)
             {
                 start[i] = 1;
             }
@@ -1243,7 +1243,7 @@ namespace torvalia
         }
         public void SetLeftPai(List<sbyte>[] PlayerHandpai, sbyte[] lastpai)
         {
-            for (sbyte i = 0; i < 4; i++)
+            for (sbyte i = 0; i < cnRundeskNum; i++)
             {
                 if (i != DeskHelper.Self.MySite)
                 {

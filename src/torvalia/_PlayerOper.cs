@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using TW_Frame;
 
 namespace torvalia
 {
@@ -101,12 +102,12 @@ namespace torvalia
     {
         public short dijin;
         public int currju;
-        public int[] currjifen = new int[4];
+        public int[] currjifen = new int[Hupai.CNMAXRENNUM];
         public int deskstate;
         public sbyte zhuangsite;
         public sbyte[] saizi = new sbyte[2];
         public List<sbyte> cantPengArr = new List<sbyte>();
-        public List<sbyte>[] handsArr = new List<sbyte>[4] { new List<sbyte>(), new List<sbyte>(), new List<sbyte>(), new List<sbyte>() };
+        public List<sbyte>[] handsArr = new List<sbyte>[Hupai.CNMAXRENNUM] { new List<sbyte>(), new List<sbyte>(), new List<sbyte>(), new List<sbyte>() };
         public List<IndexPai> leftArr = new List<IndexPai>();
         public List<Reconnect_oper> operList = new List<Reconnect_oper>();
         // What I may do now: 0 discard, 1 my own turn's operations, 2 claim the current discard,
@@ -120,9 +121,9 @@ namespace torvalia
     /// </summary>
     public class leftPaiData
     {
-        public List<sbyte>[] handsPai = new List<sbyte>[4] { new List<sbyte>(), new List<sbyte>(), new List<sbyte>(), new List<sbyte>() };
-        public sbyte[] zimoPai = new sbyte[4];
-        public List<sbyte>[] anGangPai = new List<sbyte>[4] { new List<sbyte>(), new List<sbyte>(), new List<sbyte>(), new List<sbyte>() };
+        public List<sbyte>[] handsPai = new List<sbyte>[Hupai.CNMAXRENNUM] { new List<sbyte>(), new List<sbyte>(), new List<sbyte>(), new List<sbyte>() };
+        public sbyte[] zimoPai = new sbyte[Hupai.CNMAXRENNUM];
+        public List<sbyte>[] anGangPai = new List<sbyte>[Hupai.CNMAXRENNUM] { new List<sbyte>(), new List<sbyte>(), new List<sbyte>(), new List<sbyte>() };
         public List<IndexPai> deskPai = new List<IndexPai>();
     }
 
@@ -131,7 +132,7 @@ namespace torvalia
     /// </summary>
     public class suanfenData
     {
-        public int[] defen = new int[4];
-        public int[] change = new int[4];
+        public int[] defen = new int[Hupai.CNMAXRENNUM];
+        public int[] change = new int[Hupai.CNMAXRENNUM];
     }
 }
