@@ -574,7 +574,7 @@ public class Ui_game_Main:UIBase
                 {
                     flg_huAll.enabled = true;
 
-                    float t0 = Mathf.InverseLerp(1, 9, 2);
+                    float t0 = Mathf.InverseLerp(1, paiNum, 2);
                     paiRoot.localPosition = new Vector3(Mathf.Lerp(873, 73, t0), 0, 0);
                     back.width = (int)Mathf.Lerp(190, 990, t0);
                 }
@@ -584,7 +584,7 @@ public class Ui_game_Main:UIBase
                     // Each tile adds 100 to the width. One tile gives x 873 and width 190, and 9
                     // tiles give x 73 and width 990. InverseLerp clamps, so longer lists lay out
                     // as 9.
-                    float t = Mathf.InverseLerp(1, 9, len);
+                    float t = Mathf.InverseLerp(1, paiNum, len);
                     paiRoot.localPosition = new Vector3(Mathf.Lerp(873, 73, t), 0, 0);
                     back.width = (int)Mathf.Lerp(190, 990, t);
                     for (int i = 0; i < arr.Count && i < paiNum; i++)

@@ -431,7 +431,7 @@ namespace torvalia
 
         private void HideAllBtnWithoutGUO()
         {
-            for (int j = 0; j < 6; j++)
+            for (int j = 0; j < btnNum; j++)
             {
                 if (j != 5)
                     objBtns[j].SetActive(false);
@@ -440,7 +440,7 @@ namespace torvalia
 
         private void HideAllBtn()
         {
-            for (int j = 0; j < 6; j++)
+            for (int j = 0; j < btnNum; j++)
             {
                 objBtns[j].SetActive(false);
             }
