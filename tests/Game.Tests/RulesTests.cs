@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 4, the rules: the winning hand and the waits (Hupai, _MJHelper), what _AiPlayer offers.
+/// The rules: the winning hand and the waits (Hupai, _MJHelper), what _AiPlayer offers.
 /// </summary>
 public class RulesTests
 {
