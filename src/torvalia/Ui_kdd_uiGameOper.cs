@@ -208,8 +208,7 @@ namespace torvalia
         private void OnButtonClick(GameObject btn)
         {
             List<_PlayerOper> ret = GameSDK.Self.GetPlayerCanOper();
-            int btnnum = int.Parse(btn.name);
-            switch (btnnum)
+            switch (int.Parse(btn.name))
             {
                 case 1:// peng
                     _PaiArr.ReColor();
@@ -411,8 +410,6 @@ namespace torvalia
 
         private void OnButtonPress(GameObject btn, bool val)
         {
-            int btnnum = int.Parse(btn.name);
-
             // While held, this shows the tiles that can win. Releasing hides them again.
             if (DeskData.Self.isTingpai[DeskHelper.Self.MySite])
             {
@@ -626,7 +623,6 @@ namespace torvalia
                 }
                 List<_PlayerOper> showArr = GameSDK.Self.GetPlayerCanOper();
                 OperIndex = idx;
-                Color32 cWhite = new Color32(255, 255, 255, 255);
                 Color32 cYellow = new Color32(255, 255, 0, 255);
                 foreach (var d in paiArr)
                 {
